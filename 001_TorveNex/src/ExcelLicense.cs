@@ -150,7 +150,9 @@ namespace TorveNex
                 // Requests are padded with spaces to 4096 characters so the StringBuilder passed
                 // to the runtime has room for the reply it writes back.
                 int msgLength = 1024*4;
-                StringBuilder sb = new StringBuilder();
+                // One chunk of the full size: Mono copies a reply back correctly only into a
+                // single-chunk builder.
+                StringBuilder sb = new StringBuilder(msgLength);
                 string request = licenseRequest;
                 int length = request.Length;
 
