@@ -19,7 +19,6 @@ using Project;
 using Options;
 using TorveNex;
 using Microsoft.VisualBasic;
-using PrileNex;
 
 
 

@@ -1961,6 +1961,13 @@ namespace App.Dialogs {
                 }
             }
 
+            // The debug panel receives the project's messages when the options ask for it.
+            if (options.debugOpts.showDebugPanel.Value) {
+                debugPanel = new DebugPanel();
+                debugPanel.Show();
+                CurrentProject.SetDebugWrite(debugPanel.AppendText);
+            }
+
             // If the project's extension is in the type list, it is selected in the combo box,
             // whose change handler can start a rescan; otherwise the folder is scanned directly.
             if (CurrentProject != null) {
@@ -3037,19 +3044,19 @@ namespace App.Dialogs {
                             CurrentProject.Setup.FavorBrighter, subRect
                         );
                     }
-                    // The image's measured HistData.ui and HistData.c become the keyframe's
+                    // The image's measured HistData.MeanLuminance and HistData.StdDev become the keyframe's
                     // InputLuminance and InputStdDev. Segment math reads these fields.
-                    image.Keyframe.InputLuminance = image.HistData.ui;
-                    image.Keyframe.InputStdDev = image.HistData.c;
+                    image.Keyframe.InputLuminance = image.HistData.MeanLuminance;
+                    image.Keyframe.InputStdDev = image.HistData.StdDev;
 
                     // set keyframe values if not set already
                     if (!image.Keyframe.Active) {
-                        image.Keyframe.KeyframeLuminance = image.HistData.ui;
-                        image.Keyframe.KeyframeStdDev = image.HistData.c;
+                        image.Keyframe.KeyframeLuminance = image.HistData.MeanLuminance;
+                        image.Keyframe.KeyframeStdDev = image.HistData.StdDev;
                     }
                     // backward compatibility: older projects have no keyframe std dev
                     if (!bLoadPreviewImage && (image.Keyframe.KeyframeStdDev == 0)) {
-                        image.Keyframe.KeyframeStdDev = image.HistData.c;
+                        image.Keyframe.KeyframeStdDev = image.HistData.StdDev;
                     }
 
                     // The selection follows the scan, so the user watches each image being
@@ -4269,14 +4276,14 @@ namespace App.Dialogs {
                 graphics.FillPolygon(new SolidBrush(Color.FromArgb(64, 0, 0, 0)), points, System.Drawing.Drawing2D.FillMode.Winding);
 
                 // draw a line at the mean luminance
-                int lineX = x + (int)(image.HistData.ui + 0.5) * width / 255;
-                int index = Math.Min(Math.Max((int)(image.HistData.ui + 0.5), 0), 255);
+                int lineX = x + (int)(image.HistData.MeanLuminance + 0.5) * width / 255;
+                int index = Math.Min(Math.Max((int)(image.HistData.MeanLuminance + 0.5), 0), 255);
                 int lineY = points[index].Y;
                 graphics.DrawLine(new Pen(Brushes.Yellow), lineX, lineY, lineX, y + height - 1);
 
                 if (processState == ProcessState.PREVIEWING || processState == ProcessState.PREVIEWED) {
-                    lineX = x + (int)(image.HistDataOutput.ui + 0.5) * width / 255;
-                    index = Math.Min(Math.Max((int)(image.HistDataOutput.ui + 0.5), 0), 255);
+                    lineX = x + (int)(image.HistDataOutput.MeanLuminance + 0.5) * width / 255;
+                    index = Math.Min(Math.Max((int)(image.HistDataOutput.MeanLuminance + 0.5), 0), 255);
                     lineY = points[index].Y;
                     graphics.DrawLine(new Pen(Brushes.Green), lineX, lineY, lineX, y + height - 1);
                 }
@@ -4666,9 +4673,9 @@ namespace App.Dialogs {
                     string gs;
 
                     if (CurrentProject.Setup.UseShift) {
-                        gs = String.Format("Input luminance = {0:n1}, spread = {1:n2}", im_2.HistData.ui, im_2.HistData.c);
+                        gs = String.Format("Input luminance = {0:n1}, spread = {1:n2}", im_2.HistData.MeanLuminance, im_2.HistData.StdDev);
                     } else {
-                        gs = String.Format("Input luminance = {0:n1}", im_2.HistData.ui);
+                        gs = String.Format("Input luminance = {0:n1}", im_2.HistData.MeanLuminance);
                     }
                     g.DrawString(
                         gs, font,
@@ -4736,7 +4743,7 @@ namespace App.Dialogs {
                     // Yellow triangle on the bottom edge at the input mean, at x = mean × width /
                     // 256.
                     Point[] triangle = new Point[4];
-                    int north = (int)im_2.HistData.ui * width / 256;
+                    int north = (int)im_2.HistData.MeanLuminance * width / 256;
                     int south = height - 1;
                     triangle[0].X = north;
                     triangle[0].Y = south;
@@ -5636,8 +5643,8 @@ namespace App.Dialogs {
                         selectedImage.Keyframe.Method = currentKeyframe.Keyframe.Method;
                     }
                     currentKeyframe = selectedImage;
-                    currentKeyframe.Keyframe.InputLuminance = selectedImage.HistData.ui;
-                    currentKeyframe.Keyframe.InputStdDev = selectedImage.HistData.c;
+                    currentKeyframe.Keyframe.InputLuminance = selectedImage.HistData.MeanLuminance;
+                    currentKeyframe.Keyframe.InputStdDev = selectedImage.HistData.StdDev;
                     currentKeyframe.Keyframe.KeyframeLuminance = currentKeyframe.Keyframe.InputLuminance;
                     currentKeyframe.Keyframe.KeyframeStdDev = currentKeyframe.Keyframe.InputStdDev;
                     currentKeyframe.Keyframe.Changed = true;

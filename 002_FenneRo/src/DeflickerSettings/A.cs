@@ -1,0 +1,68 @@
+/*
+ * Types of the RAW image library's calls made by CanonSdk: image sources and formats, file modes,
+ * the image region, descriptor and properties, a rational property value, and the text of an
+ * error code. Their layouts and codes are those of the library that stubs/EDSDK.c builds.
+ */
+using System.Runtime.InteropServices;
+
+namespace DeflickerSettings
+{
+    public static class A
+    {
+        public enum ImageSource { Thumbnail, Preview }
+
+        public enum ImageTargetFormat { RGB, RGB16 }
+
+        public enum FileOpenMode { OpenExisting }
+
+        public enum FileAccessMode { ReadWrite }
+
+        /// <summary>B is the width, b the height.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct ImageRegion
+        {
+            public int B;
+            public int b;
+        }
+
+        /// <summary>A is the width, a the height.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct ImageDescriptor
+        {
+            public int A;
+            public int a;
+        }
+
+        /// <summary>rw is the image's region, B the components per pixel, b the bits per component.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct ImageProperties
+        {
+            public ImageRegion rw;
+            public int B;
+            public int b;
+        }
+
+        /// <summary>A is the numerator, rr the denominator.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct RationalValue
+        {
+            public int A;
+            public uint rr;
+        }
+
+        /// <summary>The text of an error code.</summary>
+        public static string C(uint err)
+        {
+            switch (err)
+            {
+                case 0: return "OK";
+                case 1: return "Invalid parameter";
+                case 2: return "File cannot be opened";
+                case 3: return "Not a readable RAW image";
+                case 4: return "Property not available";
+                case 5: return "Out of memory";
+                default: return string.Format("Error {0}", err);
+            }
+        }
+    }
+}
