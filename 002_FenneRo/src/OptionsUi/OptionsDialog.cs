@@ -21,20 +21,20 @@ namespace OptionsUi
             this.buttonCancel = new Button();
 
             this.tabControl.Location = new Point(8, 8);
-            this.tabControl.Size = new Size(410, 280);
+            this.tabControl.Size = new Size(544, 280);
             this.tabControl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 
             this.buttonOK.Text = "OK";
             this.buttonOK.DialogResult = DialogResult.OK;
-            this.buttonOK.Location = new Point(262, 296);
+            this.buttonOK.Location = new Point(396, 296);
             this.buttonOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 
             this.buttonCancel.Text = "Cancel";
             this.buttonCancel.DialogResult = DialogResult.Cancel;
-            this.buttonCancel.Location = new Point(343, 296);
+            this.buttonCancel.Location = new Point(477, 296);
             this.buttonCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 
-            this.ClientSize = new Size(426, 328);
+            this.ClientSize = new Size(560, 328);
             this.Controls.Add(this.tabControl);
             this.Controls.Add(this.buttonOK);
             this.Controls.Add(this.buttonCancel);

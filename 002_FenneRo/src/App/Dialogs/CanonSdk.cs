@@ -133,7 +133,6 @@ namespace App.Dialogs
             int sValue = Marshal.SizeOf(typeof(uint));
             IntPtr unmanagedValue = Marshal.AllocHGlobal(sValue);
             uint err = EdsGetPropertyData(inRef, inPropertyID, inParam, sValue, unmanagedValue);
-            EdsSetPropertyData(inRef, inPropertyID, inParam, sValue, unmanagedValue);
             value = (uint)Marshal.PtrToStructure(unmanagedValue, typeof(uint));
             Marshal.FreeHGlobal(unmanagedValue);
             return err;
@@ -287,10 +286,13 @@ namespace App.Dialogs
                 int stride = (size.A * 3 + 3) & ~0x03;
                 try
                 {
-                    // This Bitmap does not own its pixels; it reads straight from the pointer into
-                    // the pinned buffer. That is why it is copied by new Bitmap or ResizeBitmap
-                    // and disposed before the handle is freed.
-                    Bitmap bmp = new Bitmap(size.A, size.a, stride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, pptr);
+                    // libgdiplus reads a 24-bit bitmap over outside memory as 32-bit, so the rows
+                    // are copied into a bitmap that owns its pixels.
+                    Bitmap bmp = new Bitmap(size.A, size.a, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                    System.Drawing.Imaging.BitmapData bits = bmp.LockBits(new Rectangle(0, 0, size.A, size.a), System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
+                    for (int row = 0; row < size.a; row++)
+                        Marshal.Copy(byteArray, row * stride, bits.Scan0 + row * bits.Stride, size.A * 3);
+                    bmp.UnlockBits(bits);
                   
                     // With enlarge set, the copy keeps the decoded width. Otherwise a width of
                     // zero keeps the full size, and any other width scales the image to it.
