@@ -3761,8 +3761,8 @@ namespace App.Dialogs {
 
         // run background thread - write xmp files
         private void worker5_DoWork(object sender, DoWorkEventArgs e) {
-            // Handles only .CR2 and .CRW images. The sidecar name is the upper-cased full path
-            // with the raw extension changed to .XMP. A missing sidecar is created; an existing
+            // Handles only .CR2 and .CRW images, in any letter case. The sidecar name is the full
+            // path with the raw extension changed to .XMP. A missing sidecar is created; an existing
             // one is edited line by line. Progress counts only raw images, against a divisor of
             // Count - 1.
             BackgroundWorker worker = sender as BackgroundWorker;
@@ -3779,10 +3779,10 @@ namespace App.Dialogs {
                     bool bProcess = false;
                     if (fits.EndsWith(".CR2")) {
                         bProcess = true;
-                        xmpName = fits.Replace(".CR2", ".XMP");
+                        xmpName = Path.ChangeExtension(image.FullName, ".XMP");
                     } else if (fits.EndsWith(".CRW")) {
                         bProcess = true;
-                        xmpName = fits.Replace(".CRW", ".XMP");
+                        xmpName = Path.ChangeExtension(image.FullName, ".XMP");
                     }
 
                     if (bProcess) {
