@@ -22,6 +22,8 @@ namespace Tests
 
         /// <summary>Captions of the modal boxes answered so far.</summary>
         public static List<string> Answered = new List<string>();
+        /// <summary>Called once, with the next modal box, before it is answered.</summary>
+        public static Action<Form> Before;
         /// <summary>Answer given to a modal box that has no accept button.</summary>
         public static DialogResult Answer = DialogResult.OK;
 
@@ -58,6 +60,8 @@ namespace Tests
                 {
                     try { body(); }
                     catch (Exception e) { error = e; }
+                    Before = null;
+                    Answer = DialogResult.OK;
                     foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
                     done.Set();
                 });
@@ -74,6 +78,13 @@ namespace Tests
                 if (!f.Modal || f is BusyDialog || f.Tag as string == "answered") continue;
                 f.Tag = "answered";
                 Answered.Add(f.Text);
+                if (Before != null)
+                {
+                    Action<Form> before = Before;
+                    Before = null;
+                    before(f);
+                    if (f.DialogResult != DialogResult.None) continue;
+                }
                 if (f.GetType().Name == "DialogForm") f.Close();   // file dialogs are cancelled
                 else if (f.GetType().Name == "MessageBoxForm") f.DialogResult = Answer;
                 else if (f.AcceptButton != null) f.AcceptButton.PerformClick();
@@ -121,6 +132,20 @@ namespace Tests
         public static string State(MainForm form)
         {
             return Get(form, "processState").ToString();
+        }
+
+        public static IEnumerable<Control> All(Control c)
+        {
+            foreach (Control x in c.Controls)
+            {
+                yield return x;
+                foreach (Control y in All(x)) yield return y;
+            }
+        }
+
+        public static T Find<T>(Control c, string name) where T : Control
+        {
+            return All(c).OfType<T>().First(x => x.Name == name);
         }
 
         public static List<PreviewCache> Images()

@@ -60,11 +60,13 @@ namespace OptionsUi
             // 
             this.labelPreviewFrameRate.AutoSize = true;
             this.labelPreviewFrameRate.Location = new System.Drawing.Point(6, 12);
+            this.labelPreviewFrameRate.Name = "labelPreviewFrameRate";
             this.labelPreviewFrameRate.Text = "Preview frame rate (frames per second)";
             // 
             // numericUpDownPreviewFrameRate
             // 
             this.numericUpDownPreviewFrameRate.Location = new System.Drawing.Point(260, 10);
+            this.numericUpDownPreviewFrameRate.Name = "numericUpDownPreviewFrameRate";
             this.numericUpDownPreviewFrameRate.Minimum = 1;
             this.numericUpDownPreviewFrameRate.Maximum = 60;
             this.numericUpDownPreviewFrameRate.Size = new System.Drawing.Size(70, 20);
@@ -73,11 +75,13 @@ namespace OptionsUi
             // 
             this.labelPreviewWidth.AutoSize = true;
             this.labelPreviewWidth.Location = new System.Drawing.Point(6, 42);
+            this.labelPreviewWidth.Name = "labelPreviewWidth";
             this.labelPreviewWidth.Text = "Preview width (pixels)";
             // 
             // numericUpDownPreviewWidth
             // 
             this.numericUpDownPreviewWidth.Location = new System.Drawing.Point(260, 40);
+            this.numericUpDownPreviewWidth.Name = "numericUpDownPreviewWidth";
             this.numericUpDownPreviewWidth.Minimum = 160;
             this.numericUpDownPreviewWidth.Maximum = 1920;
             this.numericUpDownPreviewWidth.Size = new System.Drawing.Size(70, 20);
@@ -86,11 +90,13 @@ namespace OptionsUi
             // 
             this.labelPreviewMaxImageCount.AutoSize = true;
             this.labelPreviewMaxImageCount.Location = new System.Drawing.Point(6, 72);
+            this.labelPreviewMaxImageCount.Name = "labelPreviewMaxImageCount";
             this.labelPreviewMaxImageCount.Text = "Previews kept in memory";
             // 
             // numericUpDownPreviewMaxImageCount
             // 
             this.numericUpDownPreviewMaxImageCount.Location = new System.Drawing.Point(260, 70);
+            this.numericUpDownPreviewMaxImageCount.Name = "numericUpDownPreviewMaxImageCount";
             this.numericUpDownPreviewMaxImageCount.Minimum = 3;
             this.numericUpDownPreviewMaxImageCount.Maximum = 10000;
             this.numericUpDownPreviewMaxImageCount.Size = new System.Drawing.Size(70, 20);
@@ -99,11 +105,13 @@ namespace OptionsUi
             // 
             this.labelMaxImageCount.AutoSize = true;
             this.labelMaxImageCount.Location = new System.Drawing.Point(6, 102);
+            this.labelMaxImageCount.Name = "labelMaxImageCount";
             this.labelMaxImageCount.Text = "Most images in one folder";
             // 
             // numericUpDownMaxImageCount
             // 
             this.numericUpDownMaxImageCount.Location = new System.Drawing.Point(260, 100);
+            this.numericUpDownMaxImageCount.Name = "numericUpDownMaxImageCount";
             this.numericUpDownMaxImageCount.Minimum = 1;
             this.numericUpDownMaxImageCount.Maximum = 100000;
             this.numericUpDownMaxImageCount.Size = new System.Drawing.Size(70, 20);
@@ -112,12 +120,14 @@ namespace OptionsUi
             // 
             this.checkBoxOverlayCameraSettings.AutoSize = true;
             this.checkBoxOverlayCameraSettings.Location = new System.Drawing.Point(9, 132);
+            this.checkBoxOverlayCameraSettings.Name = "checkBoxOverlayCameraSettings";
             this.checkBoxOverlayCameraSettings.Text = "Overlay camera settings on new projects";
             // 
             // checkBoxDisplayHistogramCorrectionCurve
             // 
             this.checkBoxDisplayHistogramCorrectionCurve.AutoSize = true;
             this.checkBoxDisplayHistogramCorrectionCurve.Location = new System.Drawing.Point(9, 158);
+            this.checkBoxDisplayHistogramCorrectionCurve.Name = "checkBoxDisplayHistogramCorrectionCurve";
             this.checkBoxDisplayHistogramCorrectionCurve.Text = "Display the histogram correction curve";
             // 
             // ImageOptionsControl
