@@ -280,9 +280,8 @@ namespace App.Dialogs
                 if (err != 0)
                     throw new System.Exception(string.Format("EdsGetPointer {0}", DeflickerSettings.A.C(err)));
 
-                // Rows are padded to a multiple of four bytes, as this Bitmap constructor
-                // requires. For a width of 101, 101*3+3 is 306, and clearing the low two bits
-                // gives 304.
+                // Rows in the buffer are read at a multiple of four bytes. For a width of 101,
+                // 101*3+3 is 306, and clearing the low two bits gives 304.
                 int stride = (size.A * 3 + 3) & ~0x03;
                 try
                 {
