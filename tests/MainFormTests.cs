@@ -42,6 +42,7 @@ namespace Tests
 
                 string output = folder + "-out";
                 MainForm.CurrentProject.Setup.DestFolder = output;
+                MainForm.CurrentProject.Setup.OverwriteExistingOutputFiles = false;
                 Ui.Click(form, "buttonRender_Click");
                 Assert.Equal("RENDERED", Ui.State(form));
                 Assert.True(File.Exists(Path.Combine(output, "ImageLog.xml")));
