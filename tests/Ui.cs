@@ -157,6 +157,8 @@ namespace Tests
         public static MainForm OpenFolder(string folder)
         {
             MainForm form = new MainForm(new string[0]);
+            // minimized, so that nothing paints beside the workers: libgdiplus is not thread-safe
+            form.WindowState = FormWindowState.Minimized;
             form.Show();
             DataObject data = new DataObject(DataFormats.FileDrop, new string[] { folder });
             Call(form, "MainForm_DragDrop", form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
