@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Windows.Forms;
 using TorveNex;
 using Xunit;
@@ -13,9 +12,9 @@ namespace Tests
             return new ExcelLicense.Ticket("Free trial", "GBSTrial1", "1.0", "999", "GalbeRa.data", feature, trial, "seed");
         }
 
-        internal static T Field<T>(object o, string name)
+        static T Field<T>(object o, string name)
         {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+            return (T)Ui.Get(o, name);
         }
 
         [Fact]

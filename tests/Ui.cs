@@ -112,12 +112,6 @@ namespace Tests
             return t.GetProperty(name, Any).GetValue(o is Type ? null : o);
         }
 
-        public static void Set(object o, string name, object value)
-        {
-            Type t = o as Type ?? o.GetType();
-            t.GetField(name, Any).SetValue(o is Type ? null : o, value);
-        }
-
         public static object Call(object o, string name, params object[] args)
         {
             return o.GetType().GetMethod(name, Any).Invoke(o, args);
@@ -162,7 +156,7 @@ namespace Tests
             form.Show();
             DataObject data = new DataObject(DataFormats.FileDrop, new string[] { folder });
             Call(form, "MainForm_DragDrop", form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
-            WaitFor(() => State(form) == "SCANNED", () => State(form) + " " + string.Join(",", Answered) + " timer=" + ((System.Windows.Forms.Timer)Get(form, "previewTimer")).Enabled + " delay=" + Get(form, "refreshDelay") + " busy=" + ((System.ComponentModel.BackgroundWorker)Get(form, "scanWorker")).IsBusy);
+            WaitFor(() => State(form) == "SCANNED", () => State(form));
             return form;
         }
 
