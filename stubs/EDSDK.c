@@ -2,7 +2,8 @@
  * Stand-in for the camera maker's SDK library (EDSDKDll2.10/EDSDK.dll), which can't be had here.
  * It offers only the entry points that FenneRo's CanonSdk calls and hands the decoding of RAW
  * files on to LibRaw. A file stream names a file; an image reference develops it with LibRaw into
- * 8-bit RGB; a memory stream wraps the caller's buffer, which EdsGetImage fills row by row.
+ * 8-bit RGB at fixed brightness (no automatic brightening, so a frame keeps its exposure's
+ * brightness); a memory stream wraps the caller's buffer, which EdsGetImage fills row by row.
  * Properties that LibRaw does not give answer with an error code; a property that is set is read
  * back as set. The error codes and structure layouts are those of DeflickerSettings.A.
  */
@@ -72,6 +73,7 @@ unsigned int EdsCreateImageRef(struct ref *stream, struct ref **outImage)
     if (stream == NULL || stream->kind != FILE_STREAM) return ERR_INVALID_PARAMETER;
     if ((raw = libraw_init(0)) == NULL) return ERR_OUT_OF_MEMORY;
     raw->params.output_bps = 8;
+    raw->params.no_auto_bright = 1;
     if (libraw_open_file(raw, stream->path) != LIBRAW_SUCCESS) {
         libraw_close(raw);
         return ERR_FILE_OPEN;

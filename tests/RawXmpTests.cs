@@ -13,14 +13,15 @@ namespace Tests
     {
         static readonly ushort[] Red = { 50000, 8000, 8000 };
         static readonly ushort[] Blue = { 8000, 8000, 50000 };
+        static readonly ushort[] Olive = { 30000, 26000, 12000 };
 
-        static string RawFolder(params double[] levels)
+        static string RawFolder(ushort[] left, ushort[] right, params double[] levels)
         {
             string folder = Ui.NewFolder();
             for (int i = 0; i < levels.Length; i++)
             {
                 Ui.RawFile(Path.Combine(folder, string.Format("IMG_{0:d4}.CR2", i + 1)), 64, 48,
-                    Red.Select(v => (ushort)(v * levels[i])).ToArray(), Blue.Select(v => (ushort)(v * levels[i])).ToArray());
+                    left.Select(v => (ushort)(v * levels[i])).ToArray(), right.Select(v => (ushort)(v * levels[i])).ToArray());
             }
             return folder;
         }
@@ -28,7 +29,7 @@ namespace Tests
         [Fact]
         public void RawFilesDecodeThroughTheLibraryStandIn()
         {
-            string folder = RawFolder(1.0);
+            string folder = RawFolder(Red, Blue, 1.0);
             CanonSdk.Initialize();
             PreviewCache image = new PreviewCache(Path.Combine(folder, "IMG_0001.CR2"), "IMG_0001.CR2");
             using (Bitmap bitmap = CanonSdk.LoadBitmap(image, false, 0))
@@ -52,7 +53,9 @@ namespace Tests
         [Fact]
         public void RawFolderScansAnalyzesAndRenders()
         {
-            string folder = RawFolder(0.5, 1.0, 0.6, 0.9);
+            // each frame one plain colour, so only a fixed development keeps the levels apart
+            double[] levels = { 0.5, 1.0, 0.6, 0.9 };
+            string folder = RawFolder(Olive, Olive, levels);
             Ui.Run(() =>
             {
                 MainForm form = Ui.OpenFolder(folder);
@@ -62,7 +65,8 @@ namespace Tests
 
                 Ui.Click(form, "buttonAnalyze_Click");
                 var means = Ui.Images().Select(i => i.HistData.MeanLuminance).ToList();
-                Assert.True(means[0] < means[1] && means[2] < means[3] && means[0] < means[3], string.Join(",", means));
+                Assert.True(Enumerable.Range(0, 4).OrderBy(i => means[i]).SequenceEqual(Enumerable.Range(0, 4).OrderBy(i => levels[i]))
+                    && means.Max() >= 1.25 * means.Min(), string.Join(",", means));
 
                 string output = folder + "-out";
                 MainForm.CurrentProject.Setup.DestFolder = output;
@@ -79,7 +83,7 @@ namespace Tests
         [Fact]
         public void SaveXmpWritesNewSidecarsAndUpdatesExistingOnes()
         {
-            string folder = RawFolder(1.0, 1.0);
+            string folder = RawFolder(Red, Blue, 1.0, 1.0);
             FenneRo.ImageLog log = new FenneRo.ImageLog();
             for (int i = 1; i <= 2; i++)
             {
