@@ -154,6 +154,8 @@ namespace Tests
             // minimized, so that nothing paints beside the workers: libgdiplus is not thread-safe
             form.WindowState = FormWindowState.Minimized;
             form.Show();
+            // a scan of the options' default input folder, if it exists, ends first
+            WaitFor(() => (int)Get(typeof(MainForm), "refreshDelay") <= 0 && !((System.ComponentModel.BackgroundWorker)Get(form, "scanWorker")).IsBusy);
             DataObject data = new DataObject(DataFormats.FileDrop, new string[] { folder });
             Call(form, "MainForm_DragDrop", form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
             WaitFor(() => State(form) == "SCANNED", () => State(form));
