@@ -31,14 +31,20 @@ namespace Tests
                 var targets = Ui.Images().Select(i => i.Keyframe.DesiredLuminance).ToList();
                 Assert.True(targets.Max() - targets.Min() < 30);
 
+                Action previewsAreCorrected = () =>
+                {
+                    foreach (PreviewCache image in Ui.Images())
+                    {
+                        double before = Math.Abs(image.HistData.MeanLuminance - image.Keyframe.DesiredLuminance);
+                        double after = Math.Abs(Ui.Mean(image.BmOutputPathname) - image.Keyframe.DesiredLuminance);
+                        Assert.True(after < before / 2 + 3, image.Name);
+                    }
+                };
                 Ui.Click(form, "buttonPreview_Click");
                 Assert.Equal("PREVIEWED", Ui.State(form));
-                foreach (PreviewCache image in Ui.Images())
-                {
-                    double before = Math.Abs(image.HistData.MeanLuminance - image.Keyframe.DesiredLuminance);
-                    double after = Math.Abs(Ui.Mean(image.BmOutputPathname) - image.Keyframe.DesiredLuminance);
-                    Assert.True(after < before / 2 + 3, image.Name);
-                }
+                previewsAreCorrected();
+                // the corrected preview stays cached: BmOutput hands back the cached bitmap itself
+                Assert.Same(Ui.Images()[0].BmOutput, Ui.Images()[0].BmOutput);
 
                 string output = folder + "-out";
                 MainForm.CurrentProject.Setup.DestFolder = output;
@@ -60,8 +66,16 @@ namespace Tests
                     Assert.True(row.Max() - row.Min() > 20);
                 }
 
+                // without the lookup table each pixel is corrected by the same linear gain
+                MainForm.CurrentProject.Setup.UseLut = false;
+                Ui.Click(form, "buttonPreview_Click");
+                previewsAreCorrected();
                 Ui.Click(form, "buttonRender_Click");
                 Assert.Equal(levels.Length + 1, Directory.GetFiles(output + "-1").Length);
+                for (int i = 0; i < levels.Length; i++)
+                {
+                    Assert.InRange(Ui.Mean(Path.Combine(output + "-1", string.Format("IMG_{0:d4}.jpg", i + 1))), targets[i] - 6, targets[i] + 6);
+                }
             });
         }
 
@@ -113,7 +127,7 @@ namespace Tests
         }
 
         [Fact]
-        public void OutputInsideTheInputFolderIsRefused()
+        public void OutputInsideTheInputFolderIsRefusedAndAnUnwritableLogIsReported()
         {
             string folder = Ui.JpegFrames(100, 110);
             Ui.Run(() =>
@@ -125,6 +139,35 @@ namespace Tests
                 Ui.Click(form, "buttonRender_Click");
                 Assert.Equal("SCANNED", Ui.State(form));
                 Assert.Contains("EvreTix Output", Ui.Answered);
+
+                // a folder where the output log should go keeps the log from being written
+                string output = folder + "-out";
+                Directory.CreateDirectory(Path.Combine(output, "ImageLog.xml"));
+                MainForm.CurrentProject.Setup.DestFolder = output;
+                MainForm.CurrentProject.Setup.OverwriteExistingOutputFiles = true;
+                Ui.Answered.Clear();
+                Ui.Click(form, "buttonRender_Click");
+                Assert.True(File.Exists(Path.Combine(output, "IMG_0002.jpg")));
+                Assert.Contains("Render error", Ui.Answered);
+            });
+        }
+
+        [Fact]
+        public void CancelAtTheSavePromptKeepsTheProjectWhenAFolderIsDropped()
+        {
+            string folder = Ui.JpegFrames(100, 110);
+            string other = Ui.JpegFrames(120, 130, 140);
+            Ui.Run(() =>
+            {
+                MainForm form = Ui.OpenFolder(folder);
+                MainForm.CurrentProject.changed = true;
+                Ui.Answer = DialogResult.Cancel;
+                Ui.Answered.Clear();
+                DataObject data = new DataObject(DataFormats.FileDrop, new string[] { other });
+                Ui.Call(form, "MainForm_DragDrop", form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                Assert.Single(Ui.Answered);
+                Assert.Equal(folder, MainForm.CurrentProject.Setup.SourceFolder);
+                Assert.Equal(2, Ui.Images().Count);
             });
         }
 

@@ -87,6 +87,8 @@ namespace Tests
                 Assert.Equal(10, setup.JpegQuality);
                 Assert.True(setup.Rename);
                 Assert.Equal(".tiff", setup.OutputExtension);
+                // a double click on a list with nothing selected starts no rename
+                Ui.Call(setupPanel, "LV_DoubleClick", new ListBox(), EventArgs.Empty);
 
                 OptionsUi.ImageOptionsControl imagePanel = new OptionsUi.ImageOptionsControl();
                 Options.ImageOptions image = new Options.ImageOptions();

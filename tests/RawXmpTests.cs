@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -43,6 +44,17 @@ namespace Tests
             using (Bitmap bitmap = CanonSdk.LoadBitmap(image, false, 32))
             {
                 Assert.Equal(32, bitmap.Width);
+            }
+
+            // rows of a width whose three bytes a pixel are no multiple of four
+            string narrow = Path.Combine(folder, "IMG_0003.CR2");
+            Ui.RawFile(narrow, 65, 48, Red, Blue);
+            using (Bitmap bitmap = CanonSdk.LoadBitmap(new PreviewCache(narrow, "IMG_0003.CR2"), false, 0))
+            {
+                Assert.Equal(new Size(65, 48), bitmap.Size);
+                Color left = bitmap.GetPixel(10, 47), right = bitmap.GetPixel(60, 47);
+                Assert.True(left.R > 200 && left.B < 150, left.ToString());
+                Assert.True(right.B > 200 && right.R < 100, right.ToString());
             }
 
             string notRaw = Path.Combine(folder, "IMG_0002.CR2");
@@ -97,21 +109,30 @@ namespace Tests
             }
             log.SaveImageLog(Path.Combine(folder, "ImageLog.xml"));
             string existing = Path.Combine(folder, "IMG_0002.XMP");
-            File.WriteAllLines(existing, new[] { "<x>", "  <lrt:Aperture>1</lrt:Aperture>", "  <keep>me</keep>", "  lrt:Iso=\"50\"", "</x>" });
+            File.WriteAllLines(existing, new[] { "<x>", "  <lrt:Aperture>1</lrt:Aperture>", "  <keep>me</keep>", "  lrt:Iso=\"50\"", "  lrt:ShootingMode=\"Av\"", "</x>" });
 
             Ui.Run(() =>
             {
                 MainForm form = Ui.OpenFolder(folder);
                 Assert.True(MainForm.CurrentProject.HadImageLog);
-                Ui.Click(form, "saveXMPFilesToolStripMenuItem_Click");
-                Ui.WaitFor(() => !((System.ComponentModel.BackgroundWorker)Ui.Get(form, "xmpWorker")).IsBusy);
+                // new sidecars keep the invariant number format on a decimal-comma system
+                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Ui.Click(form, "saveXMPFilesToolStripMenuItem_Click");
+                    Ui.WaitFor(() => !((System.ComponentModel.BackgroundWorker)Ui.Get(form, "xmpWorker")).IsBusy);
+                }
+                finally
+                {
+                    CultureInfo.DefaultThreadCurrentCulture = null;
+                }
             });
 
             string created = File.ReadAllText(Path.Combine(folder, "IMG_0001.XMP"));
             Assert.Contains("<lrt:Aperture>5.6</lrt:Aperture>", created);
             Assert.Contains("<lrt:ShutterSpeed>0.25</lrt:ShutterSpeed>", created);
             Assert.Contains("<lrt:Iso>100</lrt:Iso>", created);
-            Assert.Equal(new[] { "<x>", "      <lrt:Aperture>5.6</lrt:Aperture>", "  <keep>me</keep>", "      lrt:Iso=\"200\"", "</x>" },
+            Assert.Equal(new[] { "<x>", "      <lrt:Aperture>5.6</lrt:Aperture>", "  <keep>me</keep>", "      lrt:Iso=\"200\"", "      lrt:ShootingMode=\"Manual\"", "</x>" },
                 File.ReadAllLines(existing));
         }
 
@@ -161,7 +182,21 @@ namespace Tests
                 ((ComboBox)Ui.Get(dialog, "comboBoxFileNameDate")).SelectedIndex = 0;   // yyyyMMddHHmmss
                 Assert.StartsWith(DateTime.Now.ToString("yyyyMMdd"), example.Text);
                 Assert.Equal("yyyyMMddHHmmss.XMP".Length, example.Lines[0].Length);
+                // a dialog opened on the options takes up their naming mode and date box
+                Func<FenneRo.XMPDialog> reopen = () =>
+                {
+                    FenneRo.XMPDialog again = new FenneRo.XMPDialog();
+                    again.Options = (Options.XMPOptions)options.Clone();
+                    return again;
+                };
+                Assert.True(((RadioButton)Ui.Get(reopen(), "radioButtonDateTime")).Checked);
+                CheckBox dateInName = (CheckBox)Ui.Get(dialog, "checkBoxUseFileNameDate");
+                dateInName.Checked = true;
                 ((RadioButton)Ui.Get(dialog, "radioButtonFileNamePrefix")).Checked = true;
+                FenneRo.XMPDialog reopened = reopen();
+                Assert.True(((RadioButton)Ui.Get(reopened, "radioButtonFileNamePrefix")).Checked);
+                Assert.True(((CheckBox)Ui.Get(reopened, "checkBoxUseFileNameDate")).Checked);
+                dateInName.Checked = false;
 
                 // write a batch, then take the offer to number the next batch on from it
                 Ui.Answer = DialogResult.Yes;

@@ -15,7 +15,7 @@ namespace DeflickerSettings
 
         public enum FileOpenMode { OpenExisting }
 
-        public enum FileAccessMode { ReadWrite }
+        public enum FileAccessMode { Read, ReadWrite }
 
         /// <summary>B is the width, b the height.</summary>
         [StructLayout(LayoutKind.Sequential)]

@@ -87,20 +87,23 @@ namespace FenneRo
 
         /// <summary>
         /// Any exception while creating or writing the file is caught here, and the method returns
-        /// normally.
+        /// false; the file is closed either way.
         /// </summary>
-        public void SaveImageLog(string fn)
+        public bool SaveImageLog(string fn)
         {
             try
             {
-                FileStream fs = File.Create(fn);
-                XmlSerializer s = new XmlSerializer(typeof(ImageLog), xmlNameSpace);
-                s.Serialize(fs, this);
-                fs.Close();
+                using (FileStream fs = File.Create(fn))
+                {
+                    XmlSerializer s = new XmlSerializer(typeof(ImageLog), xmlNameSpace);
+                    s.Serialize(fs, this);
+                }
             }
             catch
             {
+                return false;
             }
+            return true;
         }
 
 
@@ -146,10 +149,10 @@ namespace FenneRo
                         p[j + 1].X = (i + 1) * w / size;
                         p[j + 1].Y = p[j].Y;
                     }
-                    g.DrawLines(new Pen(Brushes.Yellow), p);
+                    g.DrawLines(Pens.Yellow, p);
 
                     String s = "Luminance";
-                    g.DrawString(s, f, new SolidBrush(Color.FromArgb(255, 255, 255, 255)), new PointF(0, wPanelOffset));
+                    g.DrawString(s, f, Brushes.White, new PointF(0, wPanelOffset));
 
                     wPanelOffset = wPanel;
                     double minTv = 9999.0;
@@ -182,13 +185,13 @@ namespace FenneRo
                             p[j + 1].X = (i + 1) * w / size;
                             p[j+1].Y = p[j].Y;
                          }
-                        g.DrawLines(new Pen(Brushes.Yellow), p);
+                        g.DrawLines(Pens.Yellow, p);
                     }
                     catch
                     {
                     }
                     s = "Tv";
-                    g.DrawString(s, f, new SolidBrush(Color.FromArgb(255, 255, 255, 255)), new PointF(0, wPanelOffset));
+                    g.DrawString(s, f, Brushes.White, new PointF(0, wPanelOffset));
 
                     wPanelOffset = 2*wPanel;
                     minTv = 9999.0;
@@ -219,13 +222,13 @@ namespace FenneRo
                             p[j+1].Y = p[j].Y;
                             
                         }
-                        g.DrawLines(new Pen(Brushes.Yellow), p);
+                        g.DrawLines(Pens.Yellow, p);
                     }
                     catch
                     {
                     }
                     s = "Av";
-                    g.DrawString(s, f, new SolidBrush(Color.FromArgb(255, 255, 255, 255)), new PointF(0,wPanelOffset ));
+                    g.DrawString(s, f, Brushes.White, new PointF(0,wPanelOffset ));
 
                     wPanelOffset = 3 * wPanel;
                     minTv = 9999.0;
@@ -253,13 +256,13 @@ namespace FenneRo
                             p[j + 1].X = (i + 1) * w / size;
                             p[j+1].Y = p[j].Y;
                         }
-                        g.DrawLines(new Pen(Brushes.Yellow), p);
+                        g.DrawLines(Pens.Yellow, p);
                     }
                     catch
                     {
                     }
                     s = "ISO";
-                    g.DrawString(s, f, new SolidBrush(Color.FromArgb(255, 255, 255, 255)), new PointF(0, wPanelOffset));
+                    g.DrawString(s, f, Brushes.White, new PointF(0, wPanelOffset));
 
 
                     // red line vertical current
@@ -271,7 +274,8 @@ namespace FenneRo
                     p[0].Y = 0;
                     p[1].X = p[0].X;
                     p[1].Y = h;
-                    g.DrawLine(new Pen(Brushes.Red), p[0], p[1]);
+                    g.DrawLine(Pens.Red, p[0], p[1]);
+                    f.Dispose();
                 }
             }
         }

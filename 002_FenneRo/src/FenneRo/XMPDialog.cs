@@ -82,7 +82,7 @@ namespace FenneRo
                     this.radioButtonTextSuffix.Checked = true;
                 }
                 this.radioButtonBeginSessionAt.Checked = true;
-                if (options.UseFileNameDate)
+                if (options.UseDateTimeFileNames)
                 {
                     this.radioButtonDateTime.Checked = true;
                 }
@@ -95,6 +95,7 @@ namespace FenneRo
                     this.radioButtonFileNamePrefix.Checked = true;
                 }
                 this.textBoxFileNameSuffix.Text = options.FileSuffix;
+                this.checkBoxUseFileNameDate.Checked = options.UseFileNameDate;
                 this.numericUpDownStartingNumber.Enabled = true;
                 this.numericUpDownStartingNumber.Value = 1;
                 this.comboBoxFileNameDate.Items.Add("yyyyMMddHHmmss");
@@ -288,12 +289,12 @@ namespace FenneRo
                     XMPOptions.ImageInfo image = (XMPOptions.ImageInfo)log.list[i];
                     if (image.fileName.ToUpper().EndsWith(".CR2"))
                     {
-                        example.AppendLine(image.fileName.Replace(".CR2", ".XMP"));
+                        example.AppendLine(image.fileName.ToUpper().Replace(".CR2", ".XMP"));
                         found++;
                     }
                     else if (image.fileName.ToUpper().EndsWith(".CRW"))
                     {
-                        example.AppendLine(image.fileName.Replace(".CRW", ".XMP"));
+                        example.AppendLine(image.fileName.ToUpper().Replace(".CRW", ".XMP"));
                         found++;
                     }
                 }

@@ -394,9 +394,9 @@ namespace Options
         /// Builds a complete new sidecar. Values are formatted with InvariantCulture so the decimal
         /// separator is '.' on any system locale, e.g. aperture 5.6 is written as 5.6, never 5,6.
         /// Quality and ShootingMode are fixed text here; AEMode is only written when an existing
-        /// file is updated.
+        /// file is updated. Returns false when the file cannot be written.
         /// </summary>
-        private static void newXmp(string pathName, ImageInfo imageInfo)
+        private static bool newXmp(string pathName, ImageInfo imageInfo)
         {
             string comment1 = String.Format("      <lrt:Aperture>{0}</lrt:Aperture>", imageInfo.AvValue.ToString(CultureInfo.InvariantCulture));
             string comment2 = String.Format("      <lrt:ShutterSpeed>{0}</lrt:ShutterSpeed>", imageInfo.TvValue.ToString(CultureInfo.InvariantCulture));
@@ -425,20 +425,23 @@ namespace Options
             {
                 FileInfo myFile = new FileInfo(pathName);
                 // CreateText replaces any file already at pathName.
-                StreamWriter sw = myFile.CreateText();
-                sw.Write(fileText.ToString());
-                sw.Close();
+                using (StreamWriter sw = myFile.CreateText())
+                {
+                    sw.Write(fileText.ToString());
+                }
             }
             catch (Exception)
             {
+                return false;
             }
+            return true;
         }
         #endregion
 
 
         #region Methods for xmp files
-        // Overwrite the xmp file
-        private static void newXmp(string fileName, ArrayList fileContents)
+        // Overwrite the xmp file; false when it cannot be written
+        private static bool newXmp(string fileName, ArrayList fileContents)
         {
             try
             {
@@ -451,22 +454,24 @@ namespace Options
                     myFileInfo.Delete();
                 }
                 myFileInfo = new FileInfo(fileName);
-                StreamWriter sw = myFileInfo.CreateText();
-
-                foreach (string line in fileContents)
+                using (StreamWriter sw = myFileInfo.CreateText())
                 {
-                    sw.WriteLine(line);
+                    foreach (string line in fileContents)
+                    {
+                        sw.WriteLine(line);
+                    }
                 }
-                sw.Close();
             }
             catch (Exception)
             {
+                return false;
             }
+            return true;
         }
 
         /// <summary>
         /// A missing file gets a full new sidecar; an existing one is read and only its exposure
-        /// lines are replaced. Returns false when reading the existing file throws, true otherwise.
+        /// lines are replaced. Returns false when reading or writing the file fails, true otherwise.
         /// </summary>
         public static bool SaveXMPFile(ImageInfo imageInfo, string pathName)
         {
@@ -475,8 +480,7 @@ namespace Options
             FileInfo fileInfo = new FileInfo(pathName);
             if (fileInfo.Exists == false)
             {
-                newXmp(pathName, imageInfo);
-                return returnCondition;
+                return newXmp(pathName, imageInfo);
             }
 
 
@@ -556,7 +560,7 @@ namespace Options
                 // is left untouched.
                 if (dirtyFlag)
                 {
-                    newXmp(pathName, fileTextList);
+                    returnCondition = newXmp(pathName, fileTextList);
                 }
             }
             catch (Exception)

@@ -234,12 +234,11 @@ namespace Project
 
             try
             {
-                FileStream fs = File.OpenRead(pathName); // open the assigned project file
-
-                XmlSerializer xs = new XmlSerializer(typeof(Proj), nameSpace);
-                p = (Proj)xs.Deserialize(fs);
-
-                fs.Close();
+                using (FileStream fs = File.OpenRead(pathName)) // open the assigned project file
+                {
+                    XmlSerializer xs = new XmlSerializer(typeof(Proj), nameSpace);
+                    p = (Proj)xs.Deserialize(fs);
+                }
 
                 // Restores the names XmlSerializer skips, taking them from the path actually
                 // opened; fileName keeps whatever extension that file has.
@@ -271,11 +270,11 @@ namespace Project
                 // pathName is updated before the file is created, so it already holds the new path
                 // even if writing then throws.
                 p.pathName = pathName;
-                FileStream fs = File.Create(p.pathName); // Create a new project file
-
-                XmlSerializer xs = new XmlSerializer(typeof(Proj), nameSpace);
-                xs.Serialize(fs, p);
-                fs.Close();
+                using (FileStream fs = File.Create(p.pathName)) // Create a new project file
+                {
+                    XmlSerializer xs = new XmlSerializer(typeof(Proj), nameSpace);
+                    xs.Serialize(fs, p);
+                }
                 // Set only after Serialize and Close both finish; any exception propagates to the
                 // caller rather than producing false.
                 b = true;

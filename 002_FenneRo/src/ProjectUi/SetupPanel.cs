@@ -202,10 +202,12 @@ namespace ProjectUi
 
 		void HandleRenaming(object sender)
 		{
-            // A selected item is required: with none, SelectedIndex is -1 and fetching its
-            // rectangle or its item fails.
+            // A selected item is required: with none, SelectedIndex is -1 and nothing is
+            // renamed.
             listbox = (ListBox)sender;
             selectedindex = listbox.SelectedIndex;
+            if (selectedindex < 0)
+                return;
 			Rectangle rect = listbox.GetItemRectangle(selectedindex);
             string s = (string)listbox.Items[selectedindex];
 
@@ -225,6 +227,10 @@ namespace ProjectUi
 			editBox.Text = s;
 			editBox.Focus();
 			editBox.SelectAll();
+            // The constructor already added the commit handlers; taking them off first keeps each
+            // one added once however many renames start.
+            editBox.KeyPress -= new KeyPressEventHandler(Editbox_KeyPress);
+            editBox.LostFocus -= new EventHandler(Editbox_LostFocus);
             editBox.KeyPress += new KeyPressEventHandler(Editbox_KeyPress);
             editBox.LostFocus += new EventHandler(Editbox_LostFocus);
 		}

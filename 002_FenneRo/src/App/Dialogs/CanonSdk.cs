@@ -155,12 +155,14 @@ namespace App.Dialogs
             h *= 2;
 
             tmpBmp = new Bitmap(w, h);
-            Graphics g = Graphics.FromImage(tmpBmp);
-            // These drawing settings trade output quality for speed.
-            g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighSpeed;
-            g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Low;
-            g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighSpeed;
-            g.DrawImage(bmpSource, 0, 0, w, h);
+            using (Graphics g = Graphics.FromImage(tmpBmp))
+            {
+                // These drawing settings trade output quality for speed.
+                g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighSpeed;
+                g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Low;
+                g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighSpeed;
+                g.DrawImage(bmpSource, 0, 0, w, h);
+            }
        
             return tmpBmp;
         }
@@ -179,9 +181,10 @@ namespace App.Dialogs
             IntPtr instream = System.IntPtr.Zero;
             IntPtr imageRef = System.IntPtr.Zero;
             IntPtr outstream = System.IntPtr.Zero;
+            GCHandle handle = new GCHandle();
             try
             {
-                err = EdsCreateFileStream(fi.FullName, DeflickerSettings.A.FileOpenMode.OpenExisting, DeflickerSettings.A.FileAccessMode.ReadWrite, out instream);
+                err = EdsCreateFileStream(fi.FullName, DeflickerSettings.A.FileOpenMode.OpenExisting, DeflickerSettings.A.FileAccessMode.Read, out instream);
                 if (err != 0)
                     throw new System.Exception(string.Format("EdsCreateFileStream {0} {1}", DeflickerSettings.A.C(err), fi.FullName));
 
@@ -223,6 +226,8 @@ namespace App.Dialogs
 
                 DeflickerSettings.A.ImageDescriptor size;
                 err = ReadImageInfo(imageRef, eSrc, out imageinfo);
+                if (err != 0)
+                    throw new System.Exception(string.Format("EdsGetImageInfo {0}", DeflickerSettings.A.C(err)));
                 // The destination descriptor copies its dimensions from the source region, so the
                 // image is decoded at its native size. fi.Size takes rw.B as width and rw.b as
                 // height, the same order the Bitmap constructor later uses for size.A and size.a.
@@ -230,9 +235,9 @@ namespace App.Dialogs
                 size.A = imageinfo.rw.B;
                 fi.Size = new Size(imageinfo.rw.B, imageinfo.rw.b);
 
-                // Buffer length is imageinfo.B times both dimensions, computed as a long before
-                // narrowing to uint.
-                uint length = (uint)((long)imageinfo.B * size.a * size.A);
+                // Buffer length is imageinfo.B times the bytes per sample times both dimensions,
+                // computed as a long before narrowing to uint.
+                uint length = (uint)((long)imageinfo.B * (imageinfo.b / 8) * size.a * size.A);
 
                 byte[] byteArray = null;
                 try { byteArray = new byte[length]; }
@@ -242,20 +247,23 @@ namespace App.Dialogs
                 // The array is pinned so its address stays fixed while the SDK writes into it
                 // through the memory stream, and while the Bitmap built over that memory is being
                 // copied.
-                GCHandle handle = GCHandle.Alloc(byteArray, System.Runtime.InteropServices.GCHandleType.Pinned);
+                handle = GCHandle.Alloc(byteArray, System.Runtime.InteropServices.GCHandleType.Pinned);
                 IntPtr pArray = handle.AddrOfPinnedObject();
 
                 err = EdsCreateMemoryStreamFromPointer(pArray, length, out outstream);
                 if (err != 0)
                     throw new System.Exception(string.Format("EdsCreateMemoryStreamFromPointer {0}", DeflickerSettings.A.C(err)));
 
-                // When imageinfo.b is 16 the image is requested as RGB16; otherwise it is
-                // requested as 8-bit RGB.
+                // When imageinfo.b is 16 the image is requested as RGB16 and each sample is then
+                // cut to its high byte, leaving 8-bit RGB; otherwise it is requested as 8-bit RGB.
                 if (imageinfo.b == 16)
                 {
                     err = EdsGetImage(imageRef, eSrc, DeflickerSettings.A.ImageTargetFormat.RGB16, imageinfo.rw, size, outstream);
                     if (err != 0)
                         throw new System.Exception(string.Format("EdsGetImage 16bit {0}", DeflickerSettings.A.C(err)));
+                    length /= 2;
+                    for (uint k = 0; k < length; k++)
+                        byteArray[k] = byteArray[2 * k + 1];
                 }
                 else
                 {
@@ -280,9 +288,8 @@ namespace App.Dialogs
                 if (err != 0)
                     throw new System.Exception(string.Format("EdsGetPointer {0}", DeflickerSettings.A.C(err)));
 
-                // Rows in the buffer are read at a multiple of four bytes. For a width of 101,
-                // 101*3+3 is 306, and clearing the low two bits gives 304.
-                int stride = (size.A * 3 + 3) & ~0x03;
+                // Rows in the buffer are packed, three bytes a pixel: a width of 101 gives 303.
+                int stride = size.A * 3;
                 try
                 {
                     // libgdiplus reads a 24-bit bitmap over outside memory as 32-bit, so the rows
@@ -306,13 +313,14 @@ namespace App.Dialogs
                 catch 
                 { 
                 }
-                handle.Free();
             }
             catch (System.Exception )
             {
             }
             finally
             {
+                if (handle.IsAllocated)
+                    handle.Free();
                 // Each release runs only for a reference that was actually created, whether or not
                 // a later step failed, and in the reverse order of creation.
                 if (outstream != (IntPtr)0)

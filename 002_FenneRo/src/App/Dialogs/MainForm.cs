@@ -2002,10 +2002,13 @@ namespace App.Dialogs {
 
         // save the window position and size
         public void SaveWindowState(bool close) {
-            // Runs at shutdown. It ends the raw loader, then stores window state and bounds. A
+            // Runs at shutdown. When called from FormClosing (close false), the form is really
+            // closing, so it ends the raw loader. It then stores window state and bounds. A
             // maximized or minimized window stores RestoreBounds, so the next start gets its
             // normal size and position back.
-            CanonSdk.Terminate();
+            if (!close) {
+                CanonSdk.Terminate();
+            }
 
             CameraApp.UserSettings.Default.MyState = this.WindowState;
             if (this.WindowState == FormWindowState.Normal) {
@@ -2350,7 +2353,7 @@ namespace App.Dialogs {
             if (dr == DialogResult.OK) {
                 options.mainOpts = (Options.MainOptions)bb.Options.Clone();
                 try {
-                    previewTimer.Interval = 1000 / options.imageOpts.PreviewFrameRate;
+                    previewTimer.Interval = 1000 / hd.Options.PreviewFrameRate;
                 } catch {
                 }
                 // The comparison must run before imageOpts is overwritten below, or the old and
@@ -2552,15 +2555,16 @@ namespace App.Dialogs {
 
         // save the project file
         private void SaveProject(string pathName) {
-            // The changed flag is cleared before saving. The keyframe snapshot is refreshed so the
-            // file holds the current keyframes. After success or failure, the controls are
-            // refreshed so the title and menu states follow.
+            // The changed flag is cleared before saving and set again if the save fails. The
+            // keyframe snapshot is refreshed so the file holds the current keyframes. After success
+            // or failure, the controls are refreshed so the title and menu states follow.
             try {
                 CurrentProject.changed = false;
                 StoreKeyframes();
                 Project.Proj.Save(CurrentProject, pathName);
                 options.mainOpts.AddRecentProject(CurrentProject.PathName);
             } catch (Exception e) {
+                CurrentProject.changed = true;
                 ShowError("Error saving file", e);
             } finally {
                 UpdateControls();
@@ -2946,13 +2950,13 @@ namespace App.Dialogs {
         private void UpdateTrackBar() {
             // Moves the track bar to the selected image without reselecting. updatingControls
             // makes trackBarPreview_ValueChanged skip SelectImage. The position is Index × Maximum
-            // / Count, truncated, so with 10 images (Maximum 9) index 5 gives 4.
+            // / (Count - 1), so with 10 images (Maximum 9) index 5 gives 5.
             if (selectedImage == null || images.Count == 0) {
                 return;
             }
 
             updatingControls = true;
-            trackBarPreview.Value = (int)((double)selectedImage.Index * trackBarPreview.Maximum / images.Count);
+            trackBarPreview.Value = (int)((double)selectedImage.Index * trackBarPreview.Maximum / Math.Max(1, images.Count - 1));
             updatingControls = false;
         }
 
@@ -3189,20 +3193,26 @@ namespace App.Dialogs {
             string sampleText = sb.ToString();
 
             float fontSize = 48;
-            Font font;
+            Font font = null;
             SizeF size;
             // Shrinks from 47 points until the text fits the bitmap width and is no taller than a
             // twentieth of its height; a 1920×1080 frame allows text up to 54 pixels high.
             do {
                 fontSize--;
+                if (font != null) {
+                    font.Dispose();
+                }
                 font = new Font("Tahoma", fontSize);
                 size = graphics.MeasureString(sampleText, font);
             } while (size.Width > bitmap.Width || size.Height > bitmap.Height / 20);
 
             // The dark band is exactly as tall as the measured text and spans the full width; text
             // and band are both about half transparent.
-            graphics.FillRectangle(new SolidBrush(Color.FromArgb(128, 10, 10, 10)), new Rectangle(0, 0, bitmap.Width, (int)size.Height));
-            graphics.DrawString(text, font, new SolidBrush(Color.FromArgb(128, 255, 255, 255)), new PointF(0, 0));
+            using (SolidBrush band = new SolidBrush(Color.FromArgb(128, 10, 10, 10)), textBrush = new SolidBrush(Color.FromArgb(128, 255, 255, 255))) {
+                graphics.FillRectangle(band, new Rectangle(0, 0, bitmap.Width, (int)size.Height));
+                graphics.DrawString(text, font, textBrush, new PointF(0, 0));
+            }
+            font.Dispose();
             graphics.Dispose();
         }
 
@@ -3351,7 +3361,12 @@ namespace App.Dialogs {
             // the watermark are drawn after correction, so neither is corrected. The output file
             // takes the input's timestamp.
             if (bitmap != null) {
+                // An empty rectangle is passed when the subrectangle option is off, as in the scan
+                // and the preview.
                 RectangleF subRect = CurrentProject.Setup.SubRectF;
+                if (!CurrentProject.Setup.UseSubRect) {
+                    subRect = new RectangleF(0, 0, 0, 0);
+                }
 
                 // skip the correction when nothing would change
                 bool apply = true;
@@ -3553,8 +3568,10 @@ namespace App.Dialogs {
                 );
                 // The finally block writes the log after success, an error or a cancel (the cancel
                 // returns from inside the try), so the log always lists the files actually
-                // written.
-                im0.SaveImageLog(imageLogPath);
+                // written. A log that cannot be written is reported with any render error.
+                if (!im0.SaveImageLog(imageLogPath)) {
+                    renderError += string.Format("Error saving {0}", imageLogPath);
+                }
             }
 
             worker.ReportProgress(100);
@@ -3697,11 +3714,12 @@ namespace App.Dialogs {
         private void CreateXmpFile(string s, PreviewCache image) {
 
             // Builds a fresh XMP sidecar holding aperture, shutter speed and ISO from the image
-            // info. It also records fixed values for quality and shooting mode. Write errors are
-            // ignored, so a read-only folder just produces no file.
-            string l5 = String.Format("      <lrt:Aperture>{0}</lrt:Aperture>", image.Info.AvValue);
-            string l6 = String.Format("      <lrt:ShutterSpeed>{0}</lrt:ShutterSpeed>", image.Info.TvValue);
-            string l7 = String.Format("      <lrt:Iso>{0}</lrt:Iso>", image.Info.ISOValue);
+            // info, in invariant format as an edited sidecar holds them. It also records fixed
+            // values for quality and shooting mode. Write errors are ignored, so a read-only
+            // folder just produces no file.
+            string l5 = String.Format("      <lrt:Aperture>{0}</lrt:Aperture>", image.Info.AvValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            string l6 = String.Format("      <lrt:ShutterSpeed>{0}</lrt:ShutterSpeed>", image.Info.TvValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            string l7 = String.Format("      <lrt:Iso>{0}</lrt:Iso>", image.Info.ISOValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.AppendLine("<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>");
@@ -3807,7 +3825,7 @@ namespace App.Dialogs {
                                 image.Info.TvValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
                             string xmpIso = string.Format("      lrt:Iso=\"{0}\"",
                                 image.Info.ISOValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                            string xmpShootingMode = string.Format("      lrt:ShootingMode\"{0}\"",
+                            string xmpShootingMode = string.Format("      lrt:ShootingMode=\"{0}\"",
                                 image.Info.AEMode);
                             ArrayList arraylist = new ArrayList();
                             bool modified = false;
@@ -4346,6 +4364,8 @@ namespace App.Dialogs {
                         if (bitmap != null) {
                             if (imageIndex.PreviewValid) {
                                 if (CurrentProject.Setup.OverlayInfo) {
+                                    // drawn on a copy, so the cached output gains no band per paint
+                                    bitmap = new Bitmap(bitmap);
                                     DrawSettingsOverlay(imageIndex, bitmap);
                                 }
                             } else {
@@ -5393,8 +5413,10 @@ namespace App.Dialogs {
                 DirectoryInfo di = new DirectoryInfo(files[0]);
                 if (di.Exists) {
 
-                    // first prompt to save the old project if needed
-                    this.CloseProject(true, false);
+                    // first prompt to save the old project if needed; Cancel keeps it
+                    if (this.CloseProject(true, false) == DialogResult.Cancel) {
+                        return;
+                    }
 
                     CurrentProject.Setup.SourceFolder = di.FullName;
                     CurrentProject.SetFileName(di.Name);

@@ -203,13 +203,17 @@ namespace App.Dialogs
 					this.evictionList.Add2(key);
 					// A single write can push the count at most one over the limit, so one
 					// eviction brings Count back to capacity. The key just written is the newest,
-					// so with capacity of at least 1 it is never the one removed.
+					// so with capacity of at least 1 it is never the one removed. An evicted value
+					// that holds resources is disposed.
 					if (this.dictionary.Count > this.capacity)
 					{
 						// First is read here, before RemoveOldest discards that key from the
 						// recency list.
+						IDisposable evicted = this.dictionary[this.evictionList.First] as IDisposable;
 						this.dictionary.Remove(this.evictionList.First);
 						this.evictionList.RemoveOldest();
+						if (evicted != null)
+							evicted.Dispose();
 					}
 				}
 			}
@@ -938,6 +942,8 @@ namespace App.Dialogs
 				{
 					Bitmap bitmapOutput = this.LoadOutputBitmap();
 				    histogram = this.ComputeOutputHistogram( bitmapOutput );
+					if (bitmapOutput != null)
+						bitmapOutput.Dispose();
 				}
 				return histogram;
 			}
@@ -1621,6 +1627,7 @@ namespace App.Dialogs
 			graphics.InterpolationMode = InterpolationMode.Low;
 			graphics.CompositingQuality= CompositingQuality.HighSpeed;
 			graphics.DrawImage (input,0,0,width,height );
+			graphics.Dispose();
 			return bitmap;
 		}
         /// <summary>
@@ -1928,6 +1935,8 @@ namespace App.Dialogs
 				// Only a RAW file requested without the RAW flag keeps thumbnail naming. Ordinary
 				// files always switch to the .bmp preview here.
 				this.useThumbnail = this.isRaw && !isImageRAW;
+				if (bitmap != null)
+					bitmap.Dispose();
 				bitmap  = this.LoadPreviewBitmap(this.useThumbnail);
 				// Size is taken from the preview only when none was recorded, in which case
 				// ScaleRectangle later scales against the preview width.
@@ -2079,9 +2088,6 @@ namespace App.Dialogs
 				}
 				CacheEntry entry2     = null;
 				bool flag3 = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry2);
-				entry.OutputBitmap    = previewOutputBitmap;
-				entry.OutputHistogram = outputHistogram;
-				entry.Settings        = new DeflickerParameters(this);
 				// The entry is removed and added again so that Add, which rejects duplicates,
 				// succeeds and the key becomes the newest in the cache.
 				PreviewCache.cache.Remove(this.BmPreviewPathname);
@@ -2095,6 +2101,10 @@ namespace App.Dialogs
 					entry2.OutputBitmap = null;
 					entry.PreviewBitmap  = bmPreview;
 				}
+				// Set after the old bitmaps are released, since a cached entry is entry2 itself.
+				entry.OutputBitmap    = previewOutputBitmap;
+				entry.OutputHistogram = outputHistogram;
+				entry.Settings        = new DeflickerParameters(this);
 				PreviewCache.cache.Add(this.BmPreviewPathname, entry);
 				// Records the snapshot the saved output was made with, which PreviewValid compares
 				// against later.
@@ -2108,14 +2118,16 @@ namespace App.Dialogs
 		/// </summary>
 		private bool BuildLinearLookup()
 		{
-			this.gamma = 1f;
+			// A gamma below 0.01 makes the per-pixel path scale by the mean ratio, as this
+			// table does.
+			this.gamma = 0f;
 			this.gain = 1f;
 			
             // Threshold level where rolloff begins: 99 percent gives (int)(252.45) = 252.
             int num  = (int)(PreviewCache.HighlightThresholdPercent * 255.0 / 100.0);
 			double num2 = 0.0;
 			// Needs a positive measured mean and an actual change. Otherwise the table is left as
-			// it was, gain and gamma stay 1, and false is returned.
+			// it was, gain stays 1, and false is returned.
 			if (this.keyframe.InputLuminance > 0.0 && this.keyframe.DesiredLuminance != this.keyframe.InputLuminance)
 			{
 				this.gain = (float)this.keyframe.DesiredLuminance / (float)this.keyframe.InputLuminance;
