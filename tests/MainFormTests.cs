@@ -163,8 +163,7 @@ namespace Tests
                 MainForm.CurrentProject.changed = true;
                 Ui.Answer = DialogResult.Cancel;
                 Ui.Answered.Clear();
-                DataObject data = new DataObject(DataFormats.FileDrop, new string[] { other });
-                Ui.Call(form, "MainForm_DragDrop", form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                Ui.Drop(form, other);
                 Assert.Single(Ui.Answered);
                 Assert.Equal(folder, MainForm.CurrentProject.Setup.SourceFolder);
                 Assert.Equal(2, Ui.Images().Count);

@@ -156,10 +156,16 @@ namespace Tests
             form.Show();
             // a scan of the options' default input folder, if it exists, ends first
             WaitFor(() => (int)Get(typeof(MainForm), "refreshDelay") <= 0 && !((System.ComponentModel.BackgroundWorker)Get(form, "scanWorker")).IsBusy);
-            DataObject data = new DataObject(DataFormats.FileDrop, new string[] { folder });
-            Call(form, "MainForm_DragDrop", form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+            Drop(form, folder);
             WaitFor(() => State(form) == "SCANNED", () => State(form));
             return form;
+        }
+
+        /// <summary>Drops the folder on the main window.</summary>
+        public static void Drop(MainForm form, string folder)
+        {
+            DataObject data = new DataObject(DataFormats.FileDrop, new string[] { folder });
+            Call(form, "MainForm_DragDrop", form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
         }
 
         public static string NewFolder()
