@@ -5,13 +5,13 @@
  * 8-bit RGB at fixed brightness (no automatic brightening, so a frame keeps its exposure's
  * brightness); a memory stream wraps the caller's buffer, which EdsGetImage fills row by row.
  * Properties that LibRaw does not give answer with an error code; a property that is set is read
- * back as set. The error codes and structure layouts are those of DeflickerSettings.A.
+ * back as set. The error codes and structure layouts are those of DeflickerSettings.EdsTypes.
  */
 #include <stdlib.h>
 #include <string.h>
 #include <libraw/libraw.h>
 
-/* error codes, named in DeflickerSettings.A.C */
+/* error codes, named in DeflickerSettings.EdsTypes.ErrorText */
 #define ERR_OK 0u
 #define ERR_INVALID_PARAMETER 1u
 #define ERR_FILE_OPEN 2u
@@ -34,9 +34,9 @@ struct ref {
     unsigned int propertyValues[MAX_PROPERTIES];
 };
 
-typedef struct { int B; int b; } ImageRegion;          /* width, height */
-typedef struct { int A; int a; } ImageDescriptor;      /* width, height */
-typedef struct { ImageRegion rw; int B; int b; } ImageProperties;
+typedef struct { int width; int height; } ImageRegion;
+typedef struct { int width; int height; } ImageDescriptor;
+typedef struct { ImageRegion region; int componentsPerPixel; int bitsPerComponent; } ImageProperties;
 
 static struct ref *newRef(enum kind kind)
 {
@@ -111,10 +111,10 @@ unsigned int EdsCreateMemoryStreamFromPointer(unsigned char *buffer, unsigned in
 unsigned int EdsGetImageInfo(struct ref *image, int source, ImageProperties *info)
 {
     if (image == NULL || image->kind != IMAGE) return ERR_INVALID_PARAMETER;
-    info->rw.B = image->image->width;
-    info->rw.b = image->image->height;
-    info->B = 3;
-    info->b = 8;
+    info->region.width = image->image->width;
+    info->region.height = image->image->height;
+    info->componentsPerPixel = 3;
+    info->bitsPerComponent = 8;
     return ERR_OK;
 }
 

@@ -20,8 +20,8 @@ namespace App.Dialogs
     public class CanonSdk
     {                                                       
         /// <summary>
-        /// Width in bytes of one pixel in the 24-bit layout that LoadBitmap builds, matching the
-        /// literal 3 used in its swap loop and stride.
+        /// Width in bytes of one pixel in the 24-bit layout that LoadBitmap builds, used by its swap
+        /// loop and stride.
         /// </summary>
         public const int BytesPerPixel = 3;
 
@@ -42,7 +42,7 @@ namespace App.Dialogs
         static extern uint EdsSetPropertyData(IntPtr inRef, uint inID, int i, int j, [MarshalAs(UnmanagedType.AsAny), In] object p);
 
         [DllImport("EDSDKDll2.10/EDSDK.dll")]
-        static extern uint EdsCreateFileStream(string FileName, DeflickerSettings.A.FileOpenMode createDisposition, DeflickerSettings.A.FileAccessMode desiredAccess, out IntPtr outStream);
+        static extern uint EdsCreateFileStream(string FileName, DeflickerSettings.EdsTypes.FileOpenMode createDisposition, DeflickerSettings.EdsTypes.FileAccessMode desiredAccess, out IntPtr outStream);
 
         [DllImport("EDSDKDll2.10/EDSDK.dll")]
         static extern uint EdsCacheImage(IntPtr inImageRef, bool isPartOfMemory);
@@ -54,10 +54,10 @@ namespace App.Dialogs
         static extern uint EdsCreateMemoryStreamFromPointer(IntPtr inBuffer, uint buffSize, out IntPtr streamRef);
 
         [DllImport("EDSDKDll2.10/EDSDK.dll")]
-        static extern uint EdsGetImage(IntPtr inImageRef, DeflickerSettings.A.ImageSource imageSource, DeflickerSettings.A.ImageTargetFormat imageType, DeflickerSettings.A.ImageRegion SrcRect, DeflickerSettings.A.ImageDescriptor DstSize, IntPtr outStream);
+        static extern uint EdsGetImage(IntPtr inImageRef, DeflickerSettings.EdsTypes.ImageSource imageSource, DeflickerSettings.EdsTypes.ImageTargetFormat imageType, DeflickerSettings.EdsTypes.ImageRegion SrcRect, DeflickerSettings.EdsTypes.ImageDescriptor DstSize, IntPtr outStream);
 
         [DllImport("EDSDKDll2.10/EDSDK.dll")]
-        static extern uint EdsGetImageInfo(IntPtr inImageRef, DeflickerSettings.A.ImageSource imageSource, out DeflickerSettings.A.ImageProperties imageInfo);
+        static extern uint EdsGetImageInfo(IntPtr inImageRef, DeflickerSettings.EdsTypes.ImageSource imageSource, out DeflickerSettings.EdsTypes.ImageProperties imageInfo);
 
         [DllImport("EDSDKDll2.10/EDSDK.dll")]
         static extern uint EdsGetPointer(IntPtr inStreamRef, out IntPtr outPointer);
@@ -86,7 +86,7 @@ namespace App.Dialogs
             return EdsTerminateSDK();
         }
 
-        public static uint ReadImageInfo(IntPtr inImageRef, DeflickerSettings.A.ImageSource imageSource, out DeflickerSettings.A.ImageProperties imageInfo)
+        public static uint ReadImageInfo(IntPtr inImageRef, DeflickerSettings.EdsTypes.ImageSource imageSource, out DeflickerSettings.EdsTypes.ImageProperties imageInfo)
         {
             return EdsGetImageInfo(inImageRef, imageSource, out imageInfo);
         }
@@ -96,7 +96,7 @@ namespace App.Dialogs
             return EdsCreateMemoryStreamFromPointer(inBuffer, buffSize, out streamRef);
         }
 
-        public static uint ReadImage(IntPtr inImageRef, DeflickerSettings.A.ImageSource imageSource, DeflickerSettings.A.ImageTargetFormat imageType, DeflickerSettings.A.ImageRegion srcRect, DeflickerSettings.A.ImageDescriptor dstSize, IntPtr outStream)
+        public static uint ReadImage(IntPtr inImageRef, DeflickerSettings.EdsTypes.ImageSource imageSource, DeflickerSettings.EdsTypes.ImageTargetFormat imageType, DeflickerSettings.EdsTypes.ImageRegion srcRect, DeflickerSettings.EdsTypes.ImageDescriptor dstSize, IntPtr outStream)
         {
             return EdsGetImage(inImageRef, imageSource, imageType, srcRect, dstSize, outStream);
         }
@@ -111,15 +111,15 @@ namespace App.Dialogs
             return EdsRelease(inRef);
         }
 
-        public static uint ReadPropertyStruct(IntPtr inRef, uint inPropertyID, int inParam, out DeflickerSettings.A.RationalValue value)
+        public static uint ReadPropertyStruct(IntPtr inRef, uint inPropertyID, int inParam, out DeflickerSettings.EdsTypes.RationalValue value)
         {
             // Allocates an unmanaged buffer of exactly the struct's marshalled size, lets the SDK
             // fill it, copies it back into the struct and frees the buffer. The copy happens
             // whatever err is, so callers check err before using the value.
-            int rationalSize = Marshal.SizeOf(typeof(DeflickerSettings.A.RationalValue));
+            int rationalSize = Marshal.SizeOf(typeof(DeflickerSettings.EdsTypes.RationalValue));
             IntPtr unmanagedValue = Marshal.AllocHGlobal(rationalSize);
             uint err = EdsGetPropertyData(inRef, inPropertyID, inParam, rationalSize, unmanagedValue);
-            value = (DeflickerSettings.A.RationalValue)Marshal.PtrToStructure(unmanagedValue, typeof(DeflickerSettings.A.RationalValue));
+            value = (DeflickerSettings.EdsTypes.RationalValue)Marshal.PtrToStructure(unmanagedValue, typeof(DeflickerSettings.EdsTypes.RationalValue));
             Marshal.FreeHGlobal(unmanagedValue);
             return err;
         }
@@ -176,21 +176,21 @@ namespace App.Dialogs
         {
             Bitmap bmpOut = null;
             uint err = 0;
-            DeflickerSettings.A.ImageSource eSrc;
-            DeflickerSettings.A.ImageProperties imageinfo;
+            DeflickerSettings.EdsTypes.ImageSource eSrc;
+            DeflickerSettings.EdsTypes.ImageProperties imageinfo;
             IntPtr instream = System.IntPtr.Zero;
             IntPtr imageRef = System.IntPtr.Zero;
             IntPtr outstream = System.IntPtr.Zero;
             GCHandle handle = new GCHandle();
             try
             {
-                err = EdsCreateFileStream(fi.FullName, DeflickerSettings.A.FileOpenMode.OpenExisting, DeflickerSettings.A.FileAccessMode.Read, out instream);
+                err = EdsCreateFileStream(fi.FullName, DeflickerSettings.EdsTypes.FileOpenMode.OpenExisting, DeflickerSettings.EdsTypes.FileAccessMode.Read, out instream);
                 if (err != 0)
-                    throw new System.Exception(string.Format("EdsCreateFileStream {0} {1}", DeflickerSettings.A.C(err), fi.FullName));
+                    throw new System.Exception(string.Format("EdsCreateFileStream {0} {1}", DeflickerSettings.EdsTypes.ErrorText(err), fi.FullName));
 
                 err = EdsCreateImageRef(instream, out imageRef);
                 if (err != 0)
-                    throw new System.Exception(string.Format("EdsCreateImageRef {0}", DeflickerSettings.A.C(err)));
+                    throw new System.Exception(string.Format("EdsCreateImageRef {0}", DeflickerSettings.EdsTypes.ErrorText(err)));
 
                 uint wb;
                 // The first read is discarded. wb is replaced by WhiteBalanceColorTemp, written to
@@ -206,12 +206,12 @@ namespace App.Dialogs
                 if (err == 0)
                     fi.WhiteBalance = (int)wb;
 
-                DeflickerSettings.A.RationalValue evProps;
+                DeflickerSettings.EdsTypes.RationalValue evProps;
                 err = ReadPropertyStruct(imageRef, PropIdDigitalExposure, 0, out evProps);
-                // Exposure is the ratio of the struct's A and rr fields, divided as doubles so
+                // Exposure is the ratio of numerator and denominator, divided as doubles so
                 // fractional values survive.
                 if (err == 0)
-                    fi.Exposure = (double)evProps.A / (double)evProps.rr;
+                    fi.Exposure = (double)evProps.Numerator / (double)evProps.Denominator;
 
                 uint colorTemp;
                 err = ReadPropertyUInt(imageRef, PropIdColorTemperature, 0, out colorTemp);
@@ -220,24 +220,23 @@ namespace App.Dialogs
 
                 // When enlarge is set, the thumbnail is decoded instead of the preview.
                 if (enlarge)
-                    eSrc = DeflickerSettings.A.ImageSource.Thumbnail;
+                    eSrc = DeflickerSettings.EdsTypes.ImageSource.Thumbnail;
                 else
-                    eSrc = DeflickerSettings.A.ImageSource.Preview;
+                    eSrc = DeflickerSettings.EdsTypes.ImageSource.Preview;
 
-                DeflickerSettings.A.ImageDescriptor size;
+                DeflickerSettings.EdsTypes.ImageDescriptor size;
                 err = ReadImageInfo(imageRef, eSrc, out imageinfo);
                 if (err != 0)
-                    throw new System.Exception(string.Format("EdsGetImageInfo {0}", DeflickerSettings.A.C(err)));
+                    throw new System.Exception(string.Format("EdsGetImageInfo {0}", DeflickerSettings.EdsTypes.ErrorText(err)));
                 // The destination descriptor copies its dimensions from the source region, so the
-                // image is decoded at its native size. fi.Size takes rw.B as width and rw.b as
-                // height, the same order the Bitmap constructor later uses for size.A and size.a.
-                size.a = imageinfo.rw.b;
-                size.A = imageinfo.rw.B;
-                fi.Size = new Size(imageinfo.rw.B, imageinfo.rw.b);
+                // image is decoded at its native size, which fi.Size records.
+                size.Height = imageinfo.Region.Height;
+                size.Width = imageinfo.Region.Width;
+                fi.Size = new Size(imageinfo.Region.Width, imageinfo.Region.Height);
 
-                // Buffer length is imageinfo.B times the bytes per sample times both dimensions,
-                // computed as a long before narrowing to uint.
-                uint length = (uint)((long)imageinfo.B * (imageinfo.b / 8) * size.a * size.A);
+                // Buffer length is the components per pixel times the bytes per sample times both
+                // dimensions, computed as a long before narrowing to uint.
+                uint length = (uint)((long)imageinfo.ComponentsPerPixel * (imageinfo.BitsPerComponent / 8) * size.Height * size.Width);
 
                 byte[] byteArray = null;
                 try { byteArray = new byte[length]; }
@@ -252,31 +251,31 @@ namespace App.Dialogs
 
                 err = EdsCreateMemoryStreamFromPointer(pArray, length, out outstream);
                 if (err != 0)
-                    throw new System.Exception(string.Format("EdsCreateMemoryStreamFromPointer {0}", DeflickerSettings.A.C(err)));
+                    throw new System.Exception(string.Format("EdsCreateMemoryStreamFromPointer {0}", DeflickerSettings.EdsTypes.ErrorText(err)));
 
-                // When imageinfo.b is 16 the image is requested as RGB16 and each sample is then
+                // With 16 bits per component the image is requested as RGB16 and each sample is then
                 // cut to its high byte, leaving 8-bit RGB; otherwise it is requested as 8-bit RGB.
-                if (imageinfo.b == 16)
+                if (imageinfo.BitsPerComponent == 16)
                 {
-                    err = EdsGetImage(imageRef, eSrc, DeflickerSettings.A.ImageTargetFormat.RGB16, imageinfo.rw, size, outstream);
+                    err = EdsGetImage(imageRef, eSrc, DeflickerSettings.EdsTypes.ImageTargetFormat.RGB16, imageinfo.Region, size, outstream);
                     if (err != 0)
-                        throw new System.Exception(string.Format("EdsGetImage 16bit {0}", DeflickerSettings.A.C(err)));
+                        throw new System.Exception(string.Format("EdsGetImage 16bit {0}", DeflickerSettings.EdsTypes.ErrorText(err)));
                     length /= 2;
                     for (uint k = 0; k < length; k++)
                         byteArray[k] = byteArray[2 * k + 1];
                 }
                 else
                 {
-                    err = EdsGetImage(imageRef, eSrc, DeflickerSettings.A.ImageTargetFormat.RGB, imageinfo.rw, size, outstream);
+                    err = EdsGetImage(imageRef, eSrc, DeflickerSettings.EdsTypes.ImageTargetFormat.RGB, imageinfo.Region, size, outstream);
                     if (err != 0)
-                        throw new System.Exception(string.Format("EdsGetImage {0}", DeflickerSettings.A.C(err)));
+                        throw new System.Exception(string.Format("EdsGetImage {0}", DeflickerSettings.EdsTypes.ErrorText(err)));
                 }
                  
                 byte t;
                 int i;
                 // Swaps the first and third byte of each three-byte group, turning RGB order into
                 // the blue-green-red byte order that GDI+ keeps in memory for Format24bppRgb.
-                for (i = 0; i < length; i += 3)
+                for (i = 0; i < length; i += BytesPerPixel)
                 {
                     t = byteArray[i];
                     byteArray[i] = byteArray[i + 2];
@@ -286,24 +285,24 @@ namespace App.Dialogs
                 IntPtr pptr;
                 err = EdsGetPointer(outstream, out pptr);
                 if (err != 0)
-                    throw new System.Exception(string.Format("EdsGetPointer {0}", DeflickerSettings.A.C(err)));
+                    throw new System.Exception(string.Format("EdsGetPointer {0}", DeflickerSettings.EdsTypes.ErrorText(err)));
 
                 // Rows in the buffer are packed, three bytes a pixel: a width of 101 gives 303.
-                int stride = size.A * 3;
+                int stride = size.Width * BytesPerPixel;
                 try
                 {
                     // libgdiplus reads a 24-bit bitmap over outside memory as 32-bit, so the rows
                     // are copied into a bitmap that owns its pixels.
-                    Bitmap bmp = new Bitmap(size.A, size.a, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-                    System.Drawing.Imaging.BitmapData bits = bmp.LockBits(new Rectangle(0, 0, size.A, size.a), System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
-                    for (int row = 0; row < size.a; row++)
-                        Marshal.Copy(byteArray, row * stride, bits.Scan0 + row * bits.Stride, size.A * 3);
+                    Bitmap bmp = new Bitmap(size.Width, size.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                    System.Drawing.Imaging.BitmapData bits = bmp.LockBits(new Rectangle(0, 0, size.Width, size.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
+                    for (int row = 0; row < size.Height; row++)
+                        Marshal.Copy(byteArray, row * stride, bits.Scan0 + row * bits.Stride, size.Width * BytesPerPixel);
                     bmp.UnlockBits(bits);
                   
                     // With enlarge set, the copy keeps the decoded width. Otherwise a width of
                     // zero keeps the full size, and any other width scales the image to it.
                     if (enlarge)
-                        bmpOut = ResizeBitmap(bmp, size.A);
+                        bmpOut = ResizeBitmap(bmp, size.Width);
                     else if (width == 0)
                         bmpOut = new Bitmap(bmp);
                     else

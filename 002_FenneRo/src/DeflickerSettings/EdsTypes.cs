@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 namespace DeflickerSettings
 {
-    public static class A
+    public static class EdsTypes
     {
         public enum ImageSource { Thumbnail, Preview }
 
@@ -17,41 +17,37 @@ namespace DeflickerSettings
 
         public enum FileAccessMode { Read, ReadWrite }
 
-        /// <summary>B is the width, b the height.</summary>
         [StructLayout(LayoutKind.Sequential)]
         public struct ImageRegion
         {
-            public int B;
-            public int b;
+            public int Width;
+            public int Height;
         }
 
-        /// <summary>A is the width, a the height.</summary>
         [StructLayout(LayoutKind.Sequential)]
         public struct ImageDescriptor
         {
-            public int A;
-            public int a;
+            public int Width;
+            public int Height;
         }
 
-        /// <summary>rw is the image's region, B the components per pixel, b the bits per component.</summary>
         [StructLayout(LayoutKind.Sequential)]
         public struct ImageProperties
         {
-            public ImageRegion rw;
-            public int B;
-            public int b;
+            public ImageRegion Region;
+            public int ComponentsPerPixel;
+            public int BitsPerComponent;
         }
 
-        /// <summary>A is the numerator, rr the denominator.</summary>
         [StructLayout(LayoutKind.Sequential)]
         public struct RationalValue
         {
-            public int A;
-            public uint rr;
+            public int Numerator;
+            public uint Denominator;
         }
 
         /// <summary>The text of an error code.</summary>
-        public static string C(uint err)
+        public static string ErrorText(uint err)
         {
             switch (err)
             {
