@@ -6,8 +6,8 @@
 using System.Windows.Forms;
 
 namespace App.Dialogs {
-    public class E : Panel {
-        public E(Panel panel, Control parent) {
+    public class BufferedPanel : Panel {
+        public BufferedPanel(Panel panel, Control parent) {
             this.DoubleBuffered = true;
             this.SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.ResizeRedraw, true);
             this.Name = panel.Name;

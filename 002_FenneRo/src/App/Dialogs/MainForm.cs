@@ -332,14 +332,14 @@ namespace App.Dialogs {
         /// </summary>
         private bool trackBarDragging;
         /// <summary>
-        /// E objects created in the constructor from a panel and its background panel. The paint
-        /// handlers cast their sender to E for its size and compare it with these fields to tell
+        /// BufferedPanel objects created in the constructor from a panel and its background panel. The paint
+        /// handlers cast their sender to BufferedPanel for its size and compare it with these fields to tell
         /// the input and output views apart.
         /// </summary>
-        private static E imagePanel;
-        private static E graphPanel;
-        private static E histogramPanel;
-        private static E luminancePanel;
+        private static BufferedPanel imagePanel;
+        private static BufferedPanel graphPanel;
+        private static BufferedPanel histogramPanel;
+        private static BufferedPanel luminancePanel;
         /// <summary>
         /// Current stage of the workflow. UpdateControls uses it for button states and status text,
         /// the workers and handlers move it forward or back, and the paint handlers use it to
@@ -1806,7 +1806,7 @@ namespace App.Dialogs {
         public MainForm(string[] args) {
 
             // Setup order matters. Workers are wired first; options are loaded before
-            // CheckLicense, which reads ProductWasActivated. The E objects are created after
+            // CheckLicense, which reads ProductWasActivated. The BufferedPanel objects are created after
             // InitializeComponent because they wrap its panels, and before UpdateControls because
             // it invalidates them. A project is opened or created only after that, and the raw
             // loader is initialised last.
@@ -1889,23 +1889,23 @@ namespace App.Dialogs {
             CheckLicense();
 
             // hook up the image preview panel
-            imagePanel = new E(panelImage, panelImageBackground);
-            // The paint and mouse handlers receive the E object as sender, which is how
+            imagePanel = new BufferedPanel(panelImage, panelImageBackground);
+            // The paint and mouse handlers receive the BufferedPanel object as sender, which is how
             // panelImage_Paint tells the input view from graphPanel.
             imagePanel.Paint += new PaintEventHandler(this.panelImage_Paint);
             imagePanel.MouseDown += new MouseEventHandler(this.panelImage_MouseDown);
             imagePanel.MouseMove += new MouseEventHandler(this.panelImage_MouseMove);
             imagePanel.MouseLeave += new EventHandler(this.panelImage_MouseLeave);
             imagePanel.MouseUp += new MouseEventHandler(this.panelImage_MouseUp);
-            graphPanel = new E(panelGraph, panelImageBackground);
+            graphPanel = new BufferedPanel(panelGraph, panelImageBackground);
             graphPanel.Paint += new PaintEventHandler(this.panelGraph_Paint);
 
             // hookup the histogram panel
-            histogramPanel = new E(panelHistogram, panelHistogramBackground);
+            histogramPanel = new BufferedPanel(panelHistogram, panelHistogramBackground);
             histogramPanel.Paint += new PaintEventHandler(this.panelHistogram_Paint);
 
             // hookup the luminance panel
-            luminancePanel = new E(panelLuminance, panelLuminanceBackground);
+            luminancePanel = new BufferedPanel(panelLuminance, panelLuminanceBackground);
             luminancePanel.Paint += new PaintEventHandler(this.panelLuminance_Paint);
 
             // restore main window
@@ -4318,7 +4318,7 @@ namespace App.Dialogs {
         /// </summary>
         private void panelImage_Paint(object sender, PaintEventArgs e) {
 
-            E panel = (E)sender;
+            BufferedPanel panel = (BufferedPanel)sender;
             if (!checkBoxSplitScreen.Checked && checkBoxGraph.Checked) {
                 this.panelGraph_Paint(sender, e);
                 return;
@@ -4474,7 +4474,7 @@ namespace App.Dialogs {
         /// panelImage_Paint.
         /// </summary>
         private void panelGraph_Paint(object sender, PaintEventArgs e) {
-            E panel = (E)sender;
+            BufferedPanel panel = (BufferedPanel)sender;
             if (checkBoxSplitScreen.Checked && !checkBoxGraph.Checked) {
                 this.panelImage_Paint(sender, e);
                 return;
@@ -4556,7 +4556,7 @@ namespace App.Dialogs {
         /// </summary>
         private void panelHistogram_Paint(object sender, PaintEventArgs e) {
 
-            E p = (E)sender;
+            BufferedPanel p = (BufferedPanel)sender;
             int width = p.Width;
             int height = p.Height;
             Graphics g = e.Graphics;
@@ -4946,7 +4946,7 @@ namespace App.Dialogs {
         /// previewing or after a preview. The vertical range is 0..255 unless zoom is on.
         /// </summary>
         private void panelLuminance_Paint(object sender, PaintEventArgs e) {
-            E p = (E)sender;
+            BufferedPanel p = (BufferedPanel)sender;
             int x = p.Width;
             int y = p.Height;
             Graphics g = e.Graphics;
