@@ -36,7 +36,7 @@ namespace Project
         public bool changed;
         private bool hadImageLog; // added 2.4.2.0 Used to test for continued availability of Image Log
 
-        private static ProjectUi.B debugWriteCallback = null;
+        private static ProjectUi.DebugWriteCallback debugWriteCallback = null;
 
         #region private fields
         /// <summary>
@@ -203,7 +203,7 @@ namespace Project
         /// <summary>
         /// Sets the static callback, so one call affects every Proj, not just this instance.
         /// </summary>
-        public void SetDebugWrite(ProjectUi.B callback)
+        public void SetDebugWrite(ProjectUi.DebugWriteCallback callback)
         {
             debugWriteCallback = callback;
         }

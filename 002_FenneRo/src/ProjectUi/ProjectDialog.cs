@@ -6,7 +6,7 @@ namespace ProjectUi
     /// <summary>
     /// Receives the project's diagnostic messages.
     /// </summary>
-    public delegate void B(string message);
+    public delegate void DebugWriteCallback(string message);
 
     public class ProjectDialog : OptionsUi.OptionsDialog
     {
