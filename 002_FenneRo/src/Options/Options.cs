@@ -358,7 +358,7 @@ namespace Options
         #endregion nested DebugFlag
 
         /// <summary>
-        /// Kept as its own field, separate from flagList, so set_Flag, get_Flag and add_Flag do not
+        /// Kept as its own field, separate from flagList, so SetFlag, GetFlag and AddFlag do not
         /// see it.
         /// </summary>
         public Flag showDebugPanel;
@@ -404,7 +404,7 @@ namespace Options
         /// none matches, a new flag is appended, so names stay unique as long as flags are added
         /// only through these methods.
         /// </summary>
-        public void set_Flag(string name, bool value)
+        public void SetFlag(string name, bool value)
         {
             System.Collections.IEnumerator e = flagList.GetEnumerator();
             bool found = false;
@@ -430,7 +430,7 @@ namespace Options
         /// <summary>
         /// Returns false for an unknown name, so a missing flag reads the same as one set to false.
         /// </summary>
-        public bool get_Flag(string name)
+        public bool GetFlag(string name)
         {
             System.Collections.IEnumerator e = flagList.GetEnumerator();
             bool found = false;
@@ -450,7 +450,7 @@ namespace Options
         /// Registers a name with the value false if it is not listed yet; an existing flag keeps
         /// its value.
         /// </summary>
-        public void add_Flag(string name)
+        public void AddFlag(string name)
         {
             System.Collections.IEnumerator e = flagList.GetEnumerator();
             bool found = false;

@@ -353,7 +353,7 @@ namespace App.Dialogs {
         private bool canMakeVideo;
         /// <summary>
         /// Digit count for the encoder's numbered input pattern. The scan worker copies it from
-        /// PreviewCache.DefaultQuality.
+        /// PreviewCache.FileNumberDigits.
         /// </summary>
         private int sequenceDigits;
         /// <summary>
@@ -1875,8 +1875,8 @@ namespace App.Dialogs {
             options.mainOpts.AddFileType(".png");
             options.mainOpts.AddFileType(".gif");
             // Debug flags read by the About box and by UpdateControls.
-            options.debugOpts.add_Flag("showAboutDetails");
-            options.debugOpts.add_Flag("showProjectInfoInDebugPanel");
+            options.debugOpts.AddFlag("showAboutDetails");
+            options.debugOpts.AddFlag("showProjectInfoInDebugPanel");
 
             // set up the project files
             Project.Proj.extension = ".gbd";
@@ -2126,7 +2126,7 @@ namespace App.Dialogs {
             groupBoxOutput.Enabled = FeaturesEnabled();
             groupBoxPreview.Enabled = FeaturesEnabled();
 
-            if (options.debugOpts.get_Flag("showProjectInfoInDebugPanel")) {
+            if (options.debugOpts.GetFlag("showProjectInfoInDebugPanel")) {
                 AddDebugInfo();
             }
             UpdateMemoryStatus();
@@ -3022,7 +3022,7 @@ namespace App.Dialogs {
                     // encoder's numbered input pattern.
                     canMakeVideo = true;
                     sequencePrefix = PreviewCache.FilePrefix;
-                    sequenceDigits = PreviewCache.DefaultQuality;
+                    sequenceDigits = PreviewCache.FileNumberDigits;
 
                     // Preview bitmaps are loaded only on the first pass after a listing, when the
                     // state is still COUNTED.
@@ -5137,7 +5137,7 @@ namespace App.Dialogs {
             GBAboutBox.GBAboutDialog a = new GBAboutBox.GBAboutDialog();
 
             a.ShowRegistration = false;
-            a.ShowDetails = options.debugOpts.get_Flag("showAboutDetails");
+            a.ShowDetails = options.debugOpts.GetFlag("showAboutDetails");
 
             StringBuilder sb = new StringBuilder();
 

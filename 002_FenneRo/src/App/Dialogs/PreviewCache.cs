@@ -39,7 +39,7 @@ namespace App.Dialogs
 		{
 			LinkedList<T> list;
 			Dictionary<T, LinkedListNode<T>> dict;
-			public void Add2(T t)
+			public void Add(T t)
 			{
 				this.dict[t] = this.list.AddLast(t);
 			}
@@ -56,7 +56,7 @@ namespace App.Dialogs
 			/// Removing an absent key does nothing, so callers can refresh a key's recency without
 			/// checking first.
 			/// </summary>
-			public void Remove2(T t)
+			public void Remove(T t)
 			{
 				LinkedListNode<T> node;
 				if (this.dict.TryGetValue(t, out node))
@@ -66,7 +66,7 @@ namespace App.Dialogs
 				}
 			}
 			public int Count { get { return this.list.Count; } }
-			public void Clear2()
+			public void Clear()
 			{
 				list.Clear();
 				dict.Clear();
@@ -165,7 +165,7 @@ namespace App.Dialogs
 					// Both structures are updated under one lock, so a key cannot remain in one
 					// after leaving the other.
 					isRemoved = this.dictionary.Remove(key);
-					this.evictionList.Remove2(key);
+					this.evictionList.Remove(key);
 				}
 
 				return isRemoved;
@@ -192,15 +192,15 @@ namespace App.Dialogs
 					TValue value = this.dictionary[key];
 					// Reading counts as use: the key is unlinked and added again at the newest
 					// end.
-					this.evictionList.Remove2(key);
-					this.evictionList.Add2(key);
+					this.evictionList.Remove(key);
+					this.evictionList.Add(key);
 					return value;
 				}
 				set
 				{
 					this.dictionary[key] = value;
-					this.evictionList.Remove2(key);
-					this.evictionList.Add2(key);
+					this.evictionList.Remove(key);
+					this.evictionList.Add(key);
 					// A single write can push the count at most one over the limit, so one
 					// eviction brings Count back to capacity. The key just written is the newest,
 					// so with capacity of at least 1 it is never the one removed. An evicted value
@@ -232,7 +232,7 @@ namespace App.Dialogs
 			public void Clear()
 			{
 				dictionary.Clear();
-				evictionList.Clear2();
+				evictionList.Clear();
 			}
 
 			public bool Contains(KeyValuePair<TKey, TValue> item)
@@ -273,7 +273,7 @@ namespace App.Dialogs
 					isRemoved = this.collection.Remove(item);
 					if (isRemoved)
 					{
-						this.evictionList.Remove2(item.Key);
+						this.evictionList.Remove(item.Key);
 					}
 				}
 				return isRemoved;
@@ -597,7 +597,7 @@ namespace App.Dialogs
 		/// GBD_000042 before the extension.
 		/// </summary>
 		public static string FilePrefix                  = "GBD_";
-		public static int DefaultQuality                 = 6;
+		public static int FileNumberDigits               = 6;
         /// <summary>
         /// A single cache for all images, keyed by file path in the cache folder. Reset creates it
         /// on the first constructor call.
