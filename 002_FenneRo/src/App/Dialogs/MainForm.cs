@@ -1815,38 +1815,38 @@ namespace App.Dialogs {
             Options.Opts.xmlNameSpace = xmlNamespace;
             CurrentProject = null;
 
-            // Handler numbers match the jobs: worker1 scans, worker2 previews, worker3 renders,
-            // worker4 encodes video and worker5 writes XMP. All five report progress and accept
-            // cancellation, which the Start methods and busy dialogs rely on.
+            // One worker each scans, previews, renders, encodes video and writes XMP. All five
+            // report progress and accept cancellation, which the Start methods and busy dialogs
+            // rely on.
             scanWorker.WorkerReportsProgress = true;
             scanWorker.WorkerSupportsCancellation = true;
-            scanWorker.ProgressChanged += new ProgressChangedEventHandler(this.worker1_ProgressChanged);
-            scanWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.worker1_RunWorkerCompleted);
-            scanWorker.DoWork += new DoWorkEventHandler(this.worker1_DoWork);
+            scanWorker.ProgressChanged += new ProgressChangedEventHandler(this.scanWorker_ProgressChanged);
+            scanWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.scanWorker_RunWorkerCompleted);
+            scanWorker.DoWork += new DoWorkEventHandler(this.scanWorker_DoWork);
 
             previewWorker.WorkerReportsProgress = true;
             previewWorker.WorkerSupportsCancellation = true;
-            previewWorker.ProgressChanged += new ProgressChangedEventHandler(this.worker2_ProgressChanged);
-            previewWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.worker2_RunWorkerCompleted);
-            previewWorker.DoWork += new DoWorkEventHandler(this.worker2_DoWork);
+            previewWorker.ProgressChanged += new ProgressChangedEventHandler(this.previewWorker_ProgressChanged);
+            previewWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.previewWorker_RunWorkerCompleted);
+            previewWorker.DoWork += new DoWorkEventHandler(this.previewWorker_DoWork);
 
             renderWorker.WorkerReportsProgress = true;
             renderWorker.WorkerSupportsCancellation = true;
-            renderWorker.ProgressChanged += new ProgressChangedEventHandler(this.worker3_ProgressChanged);
-            renderWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.worker3_RunWorkerCompleted);
-            renderWorker.DoWork += new DoWorkEventHandler(this.worker3_DoWork);
+            renderWorker.ProgressChanged += new ProgressChangedEventHandler(this.renderWorker_ProgressChanged);
+            renderWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.renderWorker_RunWorkerCompleted);
+            renderWorker.DoWork += new DoWorkEventHandler(this.renderWorker_DoWork);
 
             videoWorker.WorkerReportsProgress = true;
             videoWorker.WorkerSupportsCancellation = true;
-            videoWorker.ProgressChanged += new ProgressChangedEventHandler(this.worker4_ProgressChanged);
-            videoWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.worker4_RunWorkerCompleted);
-            videoWorker.DoWork += new DoWorkEventHandler(this.worker4_DoWork);
+            videoWorker.ProgressChanged += new ProgressChangedEventHandler(this.videoWorker_ProgressChanged);
+            videoWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.videoWorker_RunWorkerCompleted);
+            videoWorker.DoWork += new DoWorkEventHandler(this.videoWorker_DoWork);
 
             xmpWorker.WorkerReportsProgress = true;
             xmpWorker.WorkerSupportsCancellation = true;
-            xmpWorker.ProgressChanged += new ProgressChangedEventHandler(this.worker5_ProgressChanged);
-            xmpWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.worker5_RunWorkerCompleted);
-            xmpWorker.DoWork += new DoWorkEventHandler(this.worker5_DoWork);
+            xmpWorker.ProgressChanged += new ProgressChangedEventHandler(this.xmpWorker_ProgressChanged);
+            xmpWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.xmpWorker_RunWorkerCompleted);
+            xmpWorker.DoWork += new DoWorkEventHandler(this.xmpWorker_DoWork);
 
             // Creates every control. Nothing above this line may touch a control field, since they
             // are still null.
@@ -2979,7 +2979,7 @@ namespace App.Dialogs {
         /// progress after each image. The selection follows the scan unless the user is playing or
         /// dragging. Cancellation is checked after each image.
         /// </summary>
-        private void worker1_DoWork(object sender, DoWorkEventArgs e) {
+        private void scanWorker_DoWork(object sender, DoWorkEventArgs e) {
             BackgroundWorker worker = sender as BackgroundWorker;
 
             if (images.Count > 0) {
@@ -3099,7 +3099,7 @@ namespace App.Dialogs {
         /// Runs on the UI thread after the scan worker ends. An uncaught worker exception is shown,
         /// and the handler returns at once.
         /// </summary>
-        private void worker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+        private void scanWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             if (e.Error != null) {
                 MessageBox.Show(e.Error.Message);
                 return;
@@ -3155,7 +3155,7 @@ namespace App.Dialogs {
         /// ProgressBar.Value throws for values outside 0..100; such reports are dropped instead of
         /// reaching the UI.
         /// </summary>
-        private void worker1_ProgressChanged(object sender, ProgressChangedEventArgs e) {
+        private void scanWorker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
             // Show progress in a progress bar.
             try {
                 statusStripProgressBarMain.Value = e.ProgressPercentage;
@@ -3256,7 +3256,7 @@ namespace App.Dialogs {
         }
 
         // run background thread - preview images
-        private void worker2_DoWork(object sender, DoWorkEventArgs e) {
+        private void previewWorker_DoWork(object sender, DoWorkEventArgs e) {
             // Renders the corrected preview of every image on a pool thread, moving the selection
             // along so the views show progress. A failing image is skipped and the loop continues.
             // The divisor is Count - 1, so the last reports exceed 100 (10 images: 10 × 100/9 ≈
@@ -3295,7 +3295,7 @@ namespace App.Dialogs {
         /// A cancelled preview goes back to ANALYZED; a finished one becomes PREVIEWED. That state
         /// turns on the output histogram, the output graph line and the output image.
         /// </summary>
-        private void worker2_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+        private void previewWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             if (e.Error != null) {
                 MessageBox.Show(e.Error.Message);
                 return;
@@ -3321,7 +3321,7 @@ namespace App.Dialogs {
 
             this.UpdateControls();
         }
-        private void worker2_ProgressChanged(object sender, ProgressChangedEventArgs e) {
+        private void previewWorker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
             // Show progress in a progress bar.
             try {
                 statusStripProgressBarMain.Value = e.ProgressPercentage;
@@ -3426,7 +3426,7 @@ namespace App.Dialogs {
         }
 
         // run background thread - render images
-        private void worker3_DoWork(object sender, DoWorkEventArgs e) {
+        private void renderWorker_DoWork(object sender, DoWorkEventArgs e) {
             // Renders every image at full size into the output folder on a pool thread and writes
             // an ImageLog.xml of what was written. The first failing image stops the run and
             // leaves its message in renderError.
@@ -3581,7 +3581,7 @@ namespace App.Dialogs {
         /// else becomes RENDERED, including a run stopped by an image error, since that error was
         /// caught inside the worker.
         /// </summary>
-        private void worker3_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+        private void renderWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             if (e.Error != null) {
                 MessageBox.Show(e.Error.Message);
                 return;
@@ -3611,7 +3611,7 @@ namespace App.Dialogs {
 
             this.UpdateControls();
         }
-        private void worker3_ProgressChanged(object sender, ProgressChangedEventArgs e) {
+        private void renderWorker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
             // Show progress in a progress bar.
             try {
                 statusStripProgressBarMain.Value = e.ProgressPercentage;
@@ -3631,7 +3631,7 @@ namespace App.Dialogs {
         }
 
         // run background thread - create preview video
-        private void worker4_DoWork(object sender, DoWorkEventArgs e) {
+        private void videoWorker_DoWork(object sender, DoWorkEventArgs e) {
             // Starts the encoder and polls it every 100 ms until it exits; cancelling kills the
             // process. The encoder reports nothing, so the bar moves a tenth of the remaining gap
             // per poll and stalls once the gap is under ten: with 101 images it reads 0, 10, 19,
@@ -3674,7 +3674,7 @@ namespace App.Dialogs {
         /// The finished file is opened with the shell's default program only when the run was not
         /// cancelled, the encoder exited on its own, and auto-play is on.
         /// </summary>
-        private void worker4_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+        private void videoWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             if (e.Error != null) {
                 MessageBox.Show(e.Error.Message);
                 return;
@@ -3702,7 +3702,7 @@ namespace App.Dialogs {
 
             this.UpdateControls();
         }
-        private void worker4_ProgressChanged(object sender, ProgressChangedEventArgs e) {
+        private void videoWorker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
             // Show progress in a progress bar.
             try {
                 statusStripProgressBarMain.Value = e.ProgressPercentage;
@@ -3778,7 +3778,7 @@ namespace App.Dialogs {
         }
 
         // run background thread - write xmp files
-        private void worker5_DoWork(object sender, DoWorkEventArgs e) {
+        private void xmpWorker_DoWork(object sender, DoWorkEventArgs e) {
             // Handles only .CR2 and .CRW images, in any letter case. The sidecar name is the full
             // path with the raw extension changed to .XMP. A missing sidecar is created; an existing
             // one is edited line by line. Progress counts only raw images, against a divisor of
@@ -3888,7 +3888,7 @@ namespace App.Dialogs {
         /// Closes the busy dialog if one is open, honours a pending exit, and refreshes the
         /// controls.
         /// </summary>
-        private void worker5_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+        private void xmpWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             if (e.Error != null) {
                 MessageBox.Show(e.Error.Message);
                 return;
@@ -3908,7 +3908,7 @@ namespace App.Dialogs {
 
             this.UpdateControls();
         }
-        private void worker5_ProgressChanged(object sender, ProgressChangedEventArgs e) {
+        private void xmpWorker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
             // Show progress in a progress bar.
             try {
                 statusStripProgressBarMain.Value = e.ProgressPercentage;
@@ -4206,7 +4206,7 @@ namespace App.Dialogs {
         }
 
         /// <summary>
-        /// Same pattern as Analyze. The dialog stays up until worker2's completion handler closes
+        /// Same pattern as Analyze. The dialog stays up until the preview worker's completion handler closes
         /// it; closing it early cancels the preview.
         /// </summary>
         private void buttonPreview_Click(object sender, EventArgs e) {
