@@ -1238,12 +1238,8 @@ namespace App.Dialogs
 			// One factor taken from the width ratio scales both axes, and the results are
 			// truncated. Example: image width 4000 and 320 pixels give 0.08, so (1000, 500, 2000,
 			// 1000) becomes (80, 40, 160, 80).
-			float num = (float)iPixels / (float)this.size.Width;
-			float num2 = num * (float)original.Width;
-			float num3 = num * (float)original.Height;
-			float num4 = num * (float)original.Left;
-			float num5 = num * (float)original.Top;
-			return new Rectangle((int)num4, (int)num5, (int)num2, (int)num3);
+			float scale = (float)iPixels / this.size.Width;
+			return new Rectangle((int)(scale * original.Left), (int)(scale * original.Top), (int)(scale * original.Width), (int)(scale * original.Height));
 		}
 
         /// <summary>
@@ -1308,13 +1304,11 @@ namespace App.Dialogs
                 {
                     // ISO
                     case 34855:
-                        UInt32 anInt__37386 = ToUInt16( propitem.Value );
-                        text = anInt__37386.ToString(); 
+                        text = ToUInt16( propitem.Value ).ToString();
                         val = ToUInt16( propitem.Value );
                         break;
                     case 41495:
-                        UInt32 anInt__28905 = ToUInt16( propitem.Value );
-                        switch( anInt__28905 )
+                        switch( ToUInt16( propitem.Value ) )
                         {
                             case 1 : text = "Not defined"; break;
                             case 2 : text = "One-chip color area sensor"; break;
@@ -1328,8 +1322,7 @@ namespace App.Dialogs
                         val = ToUInt16( propitem.Value );
                         break;
                     case 34850:
-                        UInt32 anInt_34850 = ToUInt16( propitem.Value );
-                        switch( anInt_34850 )
+                        switch( ToUInt16( propitem.Value ) )
                         {
                             case 0 : text = "Not defined"; break;
                             case 1 : text = "Manual"; break;
@@ -1345,8 +1338,7 @@ namespace App.Dialogs
                         val = ToUInt16( propitem.Value );
                         break;
                     case 37383:
-                        UInt32 anInt_37383 = ToUInt16( propitem.Value );
-                        switch( anInt_37383 )
+                        switch( ToUInt16( propitem.Value ) )
                         {
                             case 0:   text = "unknown";                 break;
                             case 1:   text = "Average";                 break;
@@ -1361,8 +1353,7 @@ namespace App.Dialogs
                         val = ToUInt16( propitem.Value );
                         break;
                     case 37384:
-                        UInt32 anInt_37384 = ToUInt16( propitem.Value );
-                        switch( anInt_37384 )
+                        switch( ToUInt16( propitem.Value ) )
                         {
                             case 0:   text = "unknown";                 break;
                             case 1:   text = "Daylight";				break;
@@ -1380,8 +1371,7 @@ namespace App.Dialogs
                         val = ToUInt16( propitem.Value );
                         break;
                     case 37385:
-                        UInt32 anInt__37385 = ToUInt16( propitem.Value );
-                        switch( anInt__37385 )
+                        switch( ToUInt16( propitem.Value ) )
                         {
                             case 0:  text = "Flash did not fire";		break;
                             case 1:  text = "Flash fired";				break;
@@ -1392,8 +1382,7 @@ namespace App.Dialogs
                         val = ToUInt16( propitem.Value );
                         break;
                     default:
-                        UInt32 _anInt_ = ToUInt16( propitem.Value );
-                        text = _anInt_.ToString(); 
+                        text = ToUInt16( propitem.Value ).ToString();
                         val = ToUInt16( propitem.Value );
                         break;
                 }
@@ -1425,12 +1414,10 @@ namespace App.Dialogs
                         text = "f/" + Math.Round( Math.Pow( Math.Sqrt(2),rational.ToDouble() ),1).ToString();
                         break;
                     case 37386:
-                        double double_37386 = rational.ToDouble();
-                        text = double_37386.ToString(); 
+                        text = rational.ToDouble().ToString();
                         break;
                     case 33434:
-                        double double_33434  = rational.ToDouble();
-                        text = double_33434.ToString();
+                        text = rational.ToDouble().ToString();
                         break;
                     case 33437:
                         text =  "f/" + rational.ToDouble().ToString();
@@ -1466,35 +1453,34 @@ namespace App.Dialogs
             }
             else if( propitem.Type == 9 )
             {
-                int anInt = ToInt32( propitem.Value );
-                text = anInt.ToString();
+                text = ToInt32( propitem.Value ).ToString();
                 val = ToInt32( propitem.Value );
             }
             else if( propitem.Type == 10 )
             {
                 // Signed rational, split into numerator and denominator the same way as the
                 // unsigned case.
-                byte[] __nuByte  = new byte[propitem.Len / 2];
-                byte[] __deByte  = new byte[propitem.Len / 2];
-                Array.Copy( propitem.Value, 0, __nuByte, 0, propitem.Len / 2 );
-                Array.Copy( propitem.Value, propitem.Len / 2, __deByte, 0, propitem.Len / 2 );
-                int __nu  = ToInt32( __nuByte );
-                int __de  = ToInt32( __deByte );
-                Fraction __rational = new Fraction( __nu, __de );
-                val = __rational.ToDouble();
+                byte[] nuByte = new byte[propitem.Len / 2];
+                byte[] deByte = new byte[propitem.Len / 2];
+                Array.Copy( propitem.Value, 0, nuByte, 0, propitem.Len / 2 );
+                Array.Copy( propitem.Value, propitem.Len / 2, deByte, 0, propitem.Len / 2 );
+                int nu = ToInt32( nuByte );
+                int de = ToInt32( deByte );
+                Fraction rational = new Fraction( nu, de );
+                val = rational.ToDouble();
 
                 switch( propitem.Id )
                 {
                     // Value v is shown as 1/ followed by 2 raised to v, rounded: v = 7 gives
                     // 1/128.
                     case 37377:
-                        text = "1/" + Math.Round( Math.Pow( 2,__rational.ToDouble() ),0).ToString();
+                        text = "1/" + Math.Round( Math.Pow( 2,rational.ToDouble() ),0).ToString();
                         break;
                     case 37379:
-                        text = Math.Round(__rational.ToDouble(),4).ToString();
+                        text = Math.Round(rational.ToDouble(),4).ToString();
                         break;
                     default:
-                        text = __rational.FormatWithSeparator("/");
+                        text = rational.FormatWithSeparator("/");
                         break;
                 }
             }
