@@ -694,12 +694,12 @@ namespace App.Dialogs
 					if (this.fullName != null)
 					{
 						CacheEntry entry;
-						bool flag = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
-						if (!flag && this.useThumbnail)
+						bool found = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
+						if (!found && this.useThumbnail)
 						{
-							flag = PreviewCache.cache.TryGetValue( this.BmThumbnailPathname, out entry );
+							found = PreviewCache.cache.TryGetValue( this.BmThumbnailPathname, out entry );
 						}
-						if ( !flag )
+						if ( !found )
 						{
 							if ( this.useThumbnail )
 							{
@@ -711,9 +711,9 @@ namespace App.Dialogs
 									// null.
 									try
 									{
-										using ( Bitmap bitmap2 = new Bitmap( this.BmThumbnailPathname ) )
+										using ( Bitmap fromFile = new Bitmap( this.BmThumbnailPathname ) )
 										{
-											bitmap = new Bitmap( bitmap2 );
+											bitmap = new Bitmap( fromFile );
 										}
 									}
 									catch
@@ -724,9 +724,9 @@ namespace App.Dialogs
 								{
 									try
 									{
-										using ( Bitmap bitmap2 = new Bitmap( this.BmThumbnailPathname ) )
+										using ( Bitmap fromFile = new Bitmap( this.BmThumbnailPathname ) )
 										{
-											bitmap = new Bitmap( bitmap2 );
+											bitmap = new Bitmap( fromFile );
 										}
 									}
 									catch
@@ -752,9 +752,9 @@ namespace App.Dialogs
 							// variable is cleared to keep it from being returned without a clone.
 							this.StoreCacheEntry( false, bitmap, this.LoadOrComputeHistogram( bitmap ), outputBitmap, this.ComputeOutputHistogram( outputBitmap ) );
 							bitmap = null;
-							flag = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
+							found = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
 						}
-						if ( flag )
+						if ( found )
 						{
 							// An entry whose bitmap was disposed and nulled during a replacement
 							// is refilled from disk or the source before cloning.
@@ -785,17 +785,17 @@ namespace App.Dialogs
 					if (this.fullName != null)
 					{
 						CacheEntry entry;
-						bool flag = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
-						if (!flag || !entry.Region.Equals(this.region))
+						bool found = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
+						if (!found || !entry.Region.Equals(this.region))
 						{
 							// Loads the full preview here even when thumbnails are in use.
 							Bitmap bitmap = this.LoadPreviewBitmap(false);
 							Bitmap outputBitmap = this.LoadOutputBitmap();
 							this.StoreCacheEntry(false, bitmap, this.LoadOrComputeHistogram(bitmap), outputBitmap, this.ComputeOutputHistogram(outputBitmap));
 							bitmap = null;
-							flag = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
+							found = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
 						}
-						if (flag)
+						if (found)
 						{
 							histogram = (FenneRo.Histogram)entry.PreviewHistogram.Clone();
 						}
@@ -818,8 +818,7 @@ namespace App.Dialogs
 		{
 			get
 			{
-				object[] args = new object[] { CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), ".hist" };
-				return string.Concat( args );
+				return string.Concat( CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), ".hist" );
 			}
 		}
 		/// <summary>
@@ -830,14 +829,11 @@ namespace App.Dialogs
 		{
 			get
 			{
-				object[] args;
 				if (this.useThumbnail)
 				{
-					args = new object[] { CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), ".jpg" };
-					return string.Concat( args );
+					return string.Concat( CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), ".jpg" );
 				}
-				args = new object[] { CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), ".bmp" };
-				return string.Concat( args );
+				return string.Concat( CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), ".bmp" );
 			}
 		}
 
@@ -851,8 +847,7 @@ namespace App.Dialogs
 			{
 				if (this.isRaw)
 				{
-					object[] array1 = new object[] { CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), ".jpg" };
-					return string.Concat( array1 );
+					return string.Concat( CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), ".jpg" );
 				}
 				return this.BmPreviewPathname;
 			}
@@ -866,8 +861,7 @@ namespace App.Dialogs
 		{
 			get
 			{
-                object[] args = new object[] { CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), "-preview.bmp" };
-                return string.Concat( args );
+                return string.Concat( CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), "-preview.bmp" );
 			}
 		}
 
@@ -875,8 +869,7 @@ namespace App.Dialogs
 		{
 			get
 			{
-                object[] args = new object[] { CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), "-preview.hist" };
-                return string.Concat( args );
+                return string.Concat( CacheFolder, Path.DirectorySeparatorChar, this.FileBaseName(), "-preview.hist" );
 			}
 		}
 
@@ -891,8 +884,8 @@ namespace App.Dialogs
 			{
 				Bitmap bitmap = null;
 				CacheEntry entry;
-				bool flag = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
-				if (flag)
+				bool found = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
+				if (found)
 				{
 					DeflickerParameters parameters = new DeflickerParameters(this);
 					// Entries stored by StoreCacheEntry and SaveProcessedPreview always carry
@@ -903,10 +896,10 @@ namespace App.Dialogs
 					}
 					if (bitmap == null)
 					{
-						flag = false;
+						found = false;
 					}
 				}
-				if (!flag)
+				if (!found)
 				{
 					bitmap = this.LoadOutputBitmap();
 				}
@@ -933,12 +926,12 @@ namespace App.Dialogs
 				// is null when no output file exists.
 				FenneRo.Histogram histogram = null;
 				CacheEntry entry;
-				bool flag = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
-				if (flag)
+				bool found = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
+				if (found)
 				{
 					histogram = entry.OutputHistogram;
 				}
-				if (!flag || histogram == null)
+				if (!found || histogram == null)
 				{
 					Bitmap bitmapOutput = this.LoadOutputBitmap();
 				    histogram = this.ComputeOutputHistogram( bitmapOutput );
@@ -1024,8 +1017,7 @@ namespace App.Dialogs
 				// True only when the output .bmp exists and the parameters saved with it equal a
 				// fresh snapshot. Setting true records the current snapshot; setting false stores
 				// the zero-valued default snapshot.
-				bool flag = File.Exists(this.BmOutputPathname);
-				return flag && this.previewParameters.Equals(new PreviewCache.DeflickerParameters(this));
+				return File.Exists(this.BmOutputPathname) && this.previewParameters.Equals(new PreviewCache.DeflickerParameters(this));
 			}
 			set
 			{
@@ -1102,44 +1094,44 @@ namespace App.Dialogs
 			entry.OutputHistogram = histogramOutput;
 			if (isThumbnail)
 			{
-				CacheEntry entry2 = null;
-				bool flag = PreviewCache.cache.TryGetValue(this.BmThumbnailPathname, out entry2);
+				CacheEntry oldEntry = null;
+				bool found = PreviewCache.cache.TryGetValue(this.BmThumbnailPathname, out oldEntry);
                 // The old entry is removed before Add because Add throws on a duplicate key. It
                 // also leaves the cache before its bitmaps are disposed, so no cached entry points
                 // at freed bitmaps.
                 PreviewCache.cache.Remove(this.BmThumbnailPathname);
-				if (flag)
+				if (found)
 				{
-					if (entry2.OutputBitmap != null)
+					if (oldEntry.OutputBitmap != null)
 					{
-						entry2.OutputBitmap.Dispose();
+						oldEntry.OutputBitmap.Dispose();
 					}
-					if (entry2.PreviewBitmap != null)
+					if (oldEntry.PreviewBitmap != null)
 					{
-						entry2.PreviewBitmap.Dispose();
+						oldEntry.PreviewBitmap.Dispose();
 					}
-					entry2.PreviewBitmap = null;
-					entry2.OutputBitmap = null;
+					oldEntry.PreviewBitmap = null;
+					oldEntry.OutputBitmap = null;
 				}
 				PreviewCache.cache.Add(this.BmThumbnailPathname, entry);
 			}
 			else
 			{
-				CacheEntry entry3 = null;
-				bool flag2 = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry3);
+				CacheEntry oldEntry = null;
+				bool found = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out oldEntry);
                 PreviewCache.cache.Remove(this.BmPreviewPathname);
-				if (flag2)
+				if (found)
 				{
-					if (entry3.OutputBitmap != null)
+					if (oldEntry.OutputBitmap != null)
 					{
-						entry3.OutputBitmap.Dispose();
+						oldEntry.OutputBitmap.Dispose();
 					}
-					if (entry3.PreviewBitmap != null)
+					if (oldEntry.PreviewBitmap != null)
 					{
-						entry3.PreviewBitmap.Dispose();
+						oldEntry.PreviewBitmap.Dispose();
 					}
-					entry3.PreviewBitmap = null;
-					entry3.OutputBitmap = null;
+					oldEntry.PreviewBitmap = null;
+					oldEntry.OutputBitmap = null;
 				}
 				PreviewCache.cache.Add(this.BmPreviewPathname, entry);
 			}
@@ -1187,7 +1179,7 @@ namespace App.Dialogs
 			// Identity table: level i maps to i until a lookup builder rewrites it.
 			for (int i = 0; i < 256; i++)
 			{
-				this.LevelMap[i] = (ulong)((long)i);
+				this.LevelMap[i] = (ulong)i;
 			}
 			if (PreviewCache.cache == null)
 			{
@@ -1212,11 +1204,10 @@ namespace App.Dialogs
 			this.Reset();
 			this.fullName = filename;
 			this.Name = filenameOnly;
-			string text = Path.GetExtension(filename).ToLower();
+			string extension = Path.GetExtension(filename).ToLower();
 			// Marks the image as RAW from its extension alone, .cr2 or .crw in any letter case.
 			// Every other file is read as an ordinary bitmap file.
-			bool flag = string.Compare(text, ".cr2", true) == 0 || string.Compare(text, ".crw", true) == 0;
-			if (flag) isRaw = true;
+			if (string.Compare(extension, ".cr2", true) == 0 || string.Compare(extension, ".crw", true) == 0) isRaw = true;
 		}
 		public override string ToString()
 		{
@@ -1511,16 +1502,16 @@ namespace App.Dialogs
 				{
 					// Decodes with embedded color management and without validating the image
 					// data. The header alone supplies the size and the property list used below.
-					using (Image image2 = Image.FromStream(fileStream,true,false))
+					using (Image photo = Image.FromStream(fileStream,true,false))
 					{
-						image.Size = new Size(image2.Width, image2.Height);
+						image.Size = new Size(photo.Width, photo.Height);
 						// A field counts as unfilled when it is empty or just "?", so values
 						// already known are never overwritten.
 						bool fillTv  = image.Info.Tv.Length == 0 || String.Compare(image.Info.Tv,"?",true) == 0;
 						bool fillAv  = image.Info.Av.Length == 0 || String.Compare(image.Info.Av,"?",true) == 0;
 						bool fillISO = image.Info.ISO.Length == 0 || String.Compare(image.Info.ISO,"?",true) == 0;
-						double val = (double) 0.0;
-						foreach (PropertyItem propitem in image2.PropertyItems)
+						double val = 0.0;
+						foreach (PropertyItem propitem in photo.PropertyItems)
 						{
 							if( fillTv && propitem.Id == 33434 )
 							{
@@ -1564,7 +1555,7 @@ namespace App.Dialogs
 								// this thumbnail's size
 								int width  = returnIt.Width;
 								// the aspect ratio
-								int height = width * image2.Height / image2.Width;
+								int height = width * photo.Height / photo.Width;
 								// horizontal offset
 								int x = 0;
 								// vertical center
@@ -1663,18 +1654,18 @@ namespace App.Dialogs
 			Bitmap bitmap = null;
 			try
 			{
-				bool flag = false;
+				bool loaded = false;
 				// A cached preview is reused only if it loads and is exactly DefaultPreviewWidth
 				// pixels wide, so changing that setting rebuilds every preview on its next use.
 				if( CacheFolder != null)
 				{
 					try
 					{
-						using ( Bitmap bitmap2 = new Bitmap(this.BmPreviewPathname) )
+						using ( Bitmap fromFile = new Bitmap(this.BmPreviewPathname) )
 						{
-							bitmap = new Bitmap(bitmap2);
+							bitmap = new Bitmap(fromFile);
 						}
-						flag   = true;
+						loaded = true;
 					}
 					catch (Exception)
 					{
@@ -1685,7 +1676,7 @@ namespace App.Dialogs
 				{
 					// A cached file of the wrong width is disposed and deleted so the rebuilt one
 					// can replace it; failures here are ignored.
-					if(flag)
+					if(loaded)
 					{
 						try
 						{
@@ -1705,12 +1696,12 @@ namespace App.Dialogs
 					}
 					else // generic image files
 					{
-						using (Bitmap bitmap3 = new Bitmap(this.fullName) )
+						using (Bitmap source = new Bitmap(this.fullName) )
 						{
 							// Size records the source photo's full dimensions, which
 							// ScaleRectangle divides by.
-							this.Size    = new Size(bitmap3.Width, bitmap3.Height);
-							bitmap       = this.ResizeBitmap(bitmap3, PreviewCache.DefaultPreviewWidth);
+							this.Size    = new Size(source.Width, source.Height);
+							bitmap       = this.ResizeBitmap(source, PreviewCache.DefaultPreviewWidth);
 							this.keyframe.PreviewWidth = PreviewCache.DefaultPreviewWidth;
 						}
 					}
@@ -1751,10 +1742,8 @@ namespace App.Dialogs
 			// off, so thumbnail histograms are never saved.
 			bool useWeightedAverage = this.region.UseWeightedAverage;
 			var histogram     = new FenneRo.Histogram();
-			RectangleF viewableArea = this.region.SubRect;
-
-			RectangleF rectangle = viewableArea;
-			bool flag         = false;
+			RectangleF rectangle = this.region.SubRect;
+			bool loaded       = false;
 			FileStream      fileStream    = null;
 			
 			// deserilize the file for the previously computed histogram
@@ -1765,7 +1754,7 @@ namespace App.Dialogs
 					fileStream = File.OpenRead(this.HistPreviewPathname);
 					var serializer = new XmlSerializer(typeof(FenneRo.Histogram),"http://www.imagetools.example" );
 					histogram = (FenneRo.Histogram) serializer.Deserialize( XmlReader.Create( fileStream, PreviewCache.CreateReaderSettings() ) );
-					flag   = true;
+					loaded = true;
 					this.Info.MeanLuminance = histogram.meanLuminance;
 				}
 				catch (Exception)
@@ -1782,7 +1771,7 @@ namespace App.Dialogs
 
 			// recompute the histogram if it hasn't been computed previously or 
             // the settings change
-			if (!flag || histogram.subRect != rectangle || histogram.useWeightedAverage != useWeightedAverage)
+			if (!loaded || histogram.subRect != rectangle || histogram.useWeightedAverage != useWeightedAverage)
 			{
 				histogram.CalculateImageHistogram (outputBitmap, rectangle, useWeightedAverage);
 				histogram.useWeightedAverage = useWeightedAverage;
@@ -1829,9 +1818,8 @@ namespace App.Dialogs
 			{
 				histogram = new FenneRo.Histogram();
 				bool useWeightedAverage = this.region.UseWeightedAverage;
-				RectangleF viewableArea   = this.region.SubRect;
-				RectangleF rectangle    = viewableArea;
-				bool flag            = false;
+				RectangleF rectangle    = this.region.SubRect;
+				bool loaded          = false;
 				FileStream fileStream       = null;
 				if (PreviewCache.CacheFolder != null)
 				{
@@ -1840,7 +1828,7 @@ namespace App.Dialogs
 						fileStream = File.OpenRead(this.HistOutputPathname);
 						var serializer = new XmlSerializer(typeof(FenneRo.Histogram),"http://www.imagetools.example" );
 						histogram = (FenneRo.Histogram) serializer.Deserialize( XmlReader.Create( fileStream, PreviewCache.CreateReaderSettings() ) );
-						flag   = true;
+						loaded = true;
 					}
 					catch
 					{
@@ -1853,7 +1841,7 @@ namespace App.Dialogs
 						}
 					}
 				}
-				if (!flag || histogram.subRect != rectangle || histogram.useWeightedAverage != useWeightedAverage)
+				if (!loaded || histogram.subRect != rectangle || histogram.useWeightedAverage != useWeightedAverage)
 				{
 					histogram.CalculateImageHistogram (inputBitmap, rectangle, useWeightedAverage);
 					histogram.useWeightedAverage = useWeightedAverage;
