@@ -1936,7 +1936,7 @@ namespace App.Dialogs
 		{
 			Graphics graphics = Graphics.FromImage(bitmap);
 			string s = "GalbeRa Free Trial";
-			float num = 96f;
+			float fontSize = 96f;
 			Font font;
 			SizeF sizeF;
 			// Shrinks the font until the text fits within three quarters of the bitmap width,
@@ -1945,13 +1945,13 @@ namespace App.Dialogs
 			// directly onto the bitmap.
 			do
 			{
-				num -= Math.Max(1f, num / 10f);
-				font = new Font("Tahoma", num);
+				fontSize -= Math.Max(1f, fontSize / 10f);
+				font = new Font("Tahoma", fontSize);
 				sizeF = graphics.MeasureString(s, font);
 			}
-			while (sizeF.Width > (float)(bitmap.Width * 3 / 4));
-			float x = ((float)bitmap.Width - sizeF.Width) / 2f;
-			float y = ((float)bitmap.Height - sizeF.Height) / 2f;
+			while (sizeF.Width > bitmap.Width * 3 / 4);
+			float x = (bitmap.Width - sizeF.Width) / 2f;
+			float y = (bitmap.Height - sizeF.Height) / 2f;
 			graphics.DrawString(s, font, new SolidBrush(Color.FromArgb(64, 255, 255, 255)), new PointF(x, y));
 		}
 		/// <summary>
@@ -1978,20 +1978,20 @@ namespace App.Dialogs
 				// already match, and for any method whose input and desired means are equal. In
 				// those cases the copied input histogram and the input figures are used as the
 				// output figures.
-				bool flag               = true;
+				bool apply              = true;
 				if (this.keyframe.Method == FenneRo.Keyframe.DeflickerMethod.NOCHANGE)
 				{
-					flag = false;
+					apply = false;
 				}
 				else if (this.keyframe.Method == FenneRo.Keyframe.DeflickerMethod.SHIFT && this.keyframe.InputLuminance == this.keyframe.DesiredLuminance && this.keyframe.InputStdDev == this.keyframe.DesiredStdDev )
 				{
-					flag = false;
+					apply = false;
 				}
 				else if (this.keyframe.InputLuminance == this.keyframe.DesiredLuminance)
 				{
-					flag = false;
+					apply = false;
 				}
-				if (flag)
+				if (apply)
 				{
 					// Passing true makes the correction pass also rebuild outputHistogram and the
 					// keyframe's output mean and deviation.
@@ -2034,8 +2034,8 @@ namespace App.Dialogs
 						try
 						{
 							fileStream = File.Create(this.HistOutputPathname);
-							var binaryFormatter = new XmlSerializer(typeof( FenneRo.Histogram ),"http://www.imagetools.example");
-							binaryFormatter.Serialize( fileStream, outputHistogram );
+							var serializer = new XmlSerializer(typeof( FenneRo.Histogram ),"http://www.imagetools.example");
+							serializer.Serialize( fileStream, outputHistogram );
 						}
 						catch
 						{
@@ -2055,27 +2055,27 @@ namespace App.Dialogs
 				}
 				CacheEntry entry;
 				// A new entry is built only when the preview is not already cached under this key.
-				bool flag2 = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
-				if (!flag2)
+				bool cached = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry);
+				if (!cached)
 				{
 					entry         = new CacheEntry(bmPreview, histogram, this.region.UseWeightedAverage, lightSpot);
 				}
-				CacheEntry entry2     = null;
-				bool flag3 = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out entry2);
+				CacheEntry oldEntry   = null;
+				bool found = PreviewCache.cache.TryGetValue(this.BmPreviewPathname, out oldEntry);
 				// The entry is removed and added again so that Add, which rejects duplicates,
 				// succeeds and the key becomes the newest in the cache.
 				PreviewCache.cache.Remove(this.BmPreviewPathname);
-				if (flag3)
+				if (found)
 				{
-					if (entry2.OutputBitmap != null)
-						entry2.OutputBitmap.Dispose();
-					if (entry2.PreviewBitmap != null)
-						entry2.PreviewBitmap.Dispose();
-					entry2.PreviewBitmap = null;
-					entry2.OutputBitmap = null;
+					if (oldEntry.OutputBitmap != null)
+						oldEntry.OutputBitmap.Dispose();
+					if (oldEntry.PreviewBitmap != null)
+						oldEntry.PreviewBitmap.Dispose();
+					oldEntry.PreviewBitmap = null;
+					oldEntry.OutputBitmap = null;
 					entry.PreviewBitmap  = bmPreview;
 				}
-				// Set after the old bitmaps are released, since a cached entry is entry2 itself.
+				// Set after the old bitmaps are released, since a cached entry is oldEntry itself.
 				entry.OutputBitmap    = previewOutputBitmap;
 				entry.OutputHistogram = outputHistogram;
 				entry.Settings        = new DeflickerParameters(this);
@@ -2098,8 +2098,8 @@ namespace App.Dialogs
 			this.gain = 1f;
 			
             // Threshold level where rolloff begins: 99 percent gives (int)(252.45) = 252.
-            int num  = (int)(PreviewCache.HighlightThresholdPercent * 255.0 / 100.0);
-			double num2 = 0.0;
+            int threshold = (int)(PreviewCache.HighlightThresholdPercent * 255.0 / 100.0);
+			double lastScaled = 0.0;
 			// Needs a positive measured mean and an actual change. Otherwise the table is left as
 			// it was, gain stays 1, and false is returned.
 			if (this.keyframe.InputLuminance > 0.0 && this.keyframe.DesiredLuminance != this.keyframe.InputLuminance)
@@ -2107,32 +2107,32 @@ namespace App.Dialogs
 				this.gain = (float)this.keyframe.DesiredLuminance / (float)this.keyframe.InputLuminance;
 				for (int j = 0; j <= 255; j++)
 				{
-					double num3;
+					double level;
 					// Below the threshold each level is scaled by gain. Above it, the curve runs
 					// in a straight line from the last scaled value to 255.5 at level 255.
 					// Example: input 125 and desired 100 give gain 0.8, so level 252 maps to 201.6
 					// and then 202, level 253 to 201.6 + 53.9/3 ≈ 219.6 and then 220, and level
 					// 255 to 255.5, clamped to 255.
-					if (!PreviewCache.HighlightRolloff || j <= num)
+					if (!PreviewCache.HighlightRolloff || j <= threshold)
 					{
-						num3 = (double)j * (double)this.gain;
-						num2 = num3;
+						level = j * (double)this.gain;
+						lastScaled = level;
 					}
 					else
 					{
-						num3 = num2 + (double)(j - num) * (255.5 - num2) / (double)(255 - num);
+						level = lastScaled + (j - threshold) * (255.5 - lastScaled) / (255 - threshold);
 					}
 					// Rounds to the nearest whole level and clamps to 0..255 before storing.
-					int num4 = (int)(num3 + 0.5);
-					if (num4 < 0)
+					int rounded = (int)(level + 0.5);
+					if (rounded < 0)
 					{
-						num4 = 0;
+						rounded = 0;
 					}
-					else if (num4 > 255)
+					else if (rounded > 255)
 					{
-						num4 = 255;
+						rounded = 255;
 					}
-					this.LevelMap[j] = (ulong)((long)num4);
+					this.LevelMap[j] = (ulong)rounded;
 				}
 				return true;
 			}
@@ -2151,34 +2151,31 @@ namespace App.Dialogs
 			if (this.keyframe.InputLuminance > 0.0 && this.keyframe.DesiredLuminance != this.keyframe.InputLuminance)
 			{
 				this.gain    = (float)this.keyframe.DesiredLuminance / (float)this.keyframe.InputLuminance;
-				float val1   = (float)this.keyframe.InputLuminance;
-				float val2   = (float)this.keyframe.DesiredLuminance;
+				float inputLuminance   = (float)this.keyframe.InputLuminance;
+				float desiredLuminance = (float)this.keyframe.DesiredLuminance;
 				// The exponent maps the measured mean onto the desired one. With input 64 and
 				// desired 128, log2(64/255) ≈ -1.994 and log2(128/255) ≈ -0.994 give gamma ≈
 				// 2.006, so level 64 becomes 255 * (64/255)^(1/2.006) ≈ 128.
-				float num4   = (float)Math.Log((double)((float)val1 / 255f), 2.0);
-				float num5   = (float)Math.Log((double)((float)val2 / 255f), 2.0);
-				this.gamma   = num4 / num5;
-				float num6   = 1f / this.gamma;
+				float inputLog   = (float)Math.Log(inputLuminance / 255f, 2.0);
+				float desiredLog = (float)Math.Log(desiredLuminance / 255f, 2.0);
+				this.gamma   = inputLog / desiredLog;
+				float exponent = 1f / this.gamma;
 				for (int j = 0; j <= 255; j++)
 				{
-					double num7;
 					// An exception for one level leaves that level's earlier table entry in place.
 					try
 					{
-						double num81 = (double)j;
-						double num8 = Math.Pow(num81 / 255.0, (double)num6) * 255.0;
-						num7        = num8;
-						int num9    = (int)(num7 + 0.5);
-						if (num9 < 0)
+						double level = Math.Pow(j / 255.0, exponent) * 255.0;
+						int rounded  = (int)(level + 0.5);
+						if (rounded < 0)
 						{
-							num9    = 0;
+							rounded  = 0;
 						}
-						else if (num9 > 255)
+						else if (rounded > 255)
 						{
-							num9    = 255;
+							rounded  = 255;
 						}
-						this.LevelMap[j]  = (ulong)((long)num9);
+						this.LevelMap[j]  = (ulong)rounded;
 					}
 					catch
 					{
@@ -2197,46 +2194,46 @@ namespace App.Dialogs
 		{
 			this.gamma = 1f;
 			this.gain  = 1f;
-			int num    = (int)(PreviewCache.HighlightThresholdPercent * 255.0 / 100.0);
-			double num2 = 0.0;
+			int threshold = (int)(PreviewCache.HighlightThresholdPercent * 255.0 / 100.0);
+			double lastScaled = 0.0;
 			if (this.keyframe.InputLuminance > 0.0 && this.keyframe.DesiredLuminance != this.keyframe.InputLuminance)
 			{
 				// gain here holds the difference between the means; the table itself uses the
 				// deviation ratio.
 				this.gain     = (float)this.keyframe.DesiredLuminance - (float)this.keyframe.InputLuminance;
-				double num21  = 1.0;
+				double spreadRatio = 1.0;
 				// A zero measured deviation keeps the ratio at 1, which makes the curve a plain
 				// shift.
 				if (this.keyframe.InputStdDev > 0.0)
 				{
-					num21     = (double)this.keyframe.DesiredStdDev / (double)this.keyframe.InputStdDev;
+					spreadRatio = this.keyframe.DesiredStdDev / this.keyframe.InputStdDev;
 				}
 				for (int i = 0; i <= 255; i++)
 				{
-					double num3;
-					if (!PreviewCache.HighlightRolloff || i <= num)
+					double level;
+					if (!PreviewCache.HighlightRolloff || i <= threshold)
 					{
 						// Shifts and stretches levels around the means. Example: input mean 100,
 						// desired 120 and deviations 20 and 30 give ratio 1.5, so 100 maps to 120,
 						// 80 to 90, and 0 to -30, clamped to 0. Above the threshold the same
 						// rolloff as the linear table applies.
-						num3 = num21 * (double)(i - this.keyframe.InputLuminance) + (double)this.keyframe.DesiredLuminance;
-						num2 = num3;
+						level = spreadRatio * (i - this.keyframe.InputLuminance) + this.keyframe.DesiredLuminance;
+						lastScaled = level;
 					}
 					else
 					{
-						num3 = num2 + (double)(i - num) * (255.5 - num2) / (double)(255 - num);
+						level = lastScaled + (i - threshold) * (255.5 - lastScaled) / (255 - threshold);
 					}
-					int num4 = (int)(num3 + 0.5);
-					if (num4 < 0)
+					int rounded = (int)(level + 0.5);
+					if (rounded < 0)
 					{
-						num4 = 0;
+						rounded = 0;
 					}
-					else if (num4 > 255)
+					else if (rounded > 255)
 					{
-						num4 = 255;
+						rounded = 255;
 					}
-					this.LevelMap[i] = (ulong)((long)num4);
+					this.LevelMap[i] = (ulong)rounded;
 				}
 				return true;
 			}
