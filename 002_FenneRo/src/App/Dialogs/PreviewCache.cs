@@ -2254,8 +2254,8 @@ namespace App.Dialogs
 			Rectangle rectangle = FenneRo.Histogram.PixelRect(inputBitmap, areaRect);
 			// Without a histogram object the method only applies the correction.
 			updateHistogram     = updateHistogram && (outputHistogram != null);
-			ulong num1, num3;
-			double num6;
+			ulong pixelStart, offset;
+			double luminance;
 			int hIndex;
 			if (updateHistogram)
 			{
@@ -2272,19 +2272,19 @@ namespace App.Dialogs
 					outputHistogram.blueCount[hIndex]      = 0;
 					outputHistogram.luminanceCount[hIndex] = 0;
 				}
-				outputHistogram.peakLuminance = ((ulong)1);
-				outputHistogram.peakColorCount = ((ulong)1);
+				outputHistogram.peakLuminance = 1;
+				outputHistogram.peakColorCount = 1;
 			}
 	        Rectangle clippingRect = new Rectangle (0, 0, inputBitmap.Width, inputBitmap.Height);
             
-            Rectangle useMe;
+            Rectangle measuredArea;
             if (rectangle.IsEmpty)
 			{
-				useMe = clippingRect;
+				measuredArea = clippingRect;
 			}
 			else
 			{
-				useMe = rectangle;
+				measuredArea = rectangle;
 			}
 
 			if (inputBitmap != null)
@@ -2292,91 +2292,87 @@ namespace App.Dialogs
 				// Locked as 24-bit RGB, with three bytes per pixel in blue, green, red order. The
 				// lock is released after the loops.
 				BitmapData    bitmapData    = inputBitmap.LockBits(new Rectangle(0, 0, inputBitmap.Width, inputBitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-				ulong         num4          = 0u;
-				ulong         num5          = 0u;
-				double        num7          = 0.0;
-				double        num8          = 0.0;
-				bool          flag4;
+				ulong         luminanceSum  = 0u;
+				ulong         countedPixels = 0u;
+				double        weightedSum   = 0.0;
+				double        weightTotal   = 0.0;
+				bool          curveChanged;
 				// The static flags pick one curve builder: power first, then the deviation curve,
 				// then the linear one. When the chosen builder reports no change, pixels are
 				// written back unchanged.
 				if (PreviewCache.UsePowerCurve)
 				{
-					flag4 = this.BuildPowerLookup();
+					curveChanged = this.BuildPowerLookup();
 				}
 				else if (PreviewCache.UseLinearCurve)
 				{
-					flag4 = this.BuildStdDevLookup();
+					curveChanged = this.BuildStdDevLookup();
 				}
 				else
 				{
-					flag4 = this.BuildLinearLookup();
+					curveChanged = this.BuildLinearLookup();
 				}
 				unsafe
 				{
-					byte*   ptr     = (byte*)(void*)((IntPtr)bitmapData.Scan0);
+					byte*   ptr     = (byte*)bitmapData.Scan0;
 					for (int line = clippingRect.Top; line <= clippingRect.Bottom - 1; line++)
 					{
 						// A row starts at line times Stride, the padded byte length of one row.
-						num3        = (ulong)((long)line);
-						num3       *= (ulong)bitmapData.Stride;
-						num3       += (ulong)
-                                      ((long)clippingRect.Left * 4L);
+						offset      = (ulong)line;
+						offset     *= (ulong)bitmapData.Stride;
+						offset     += (ulong)(clippingRect.Left * BytesPerPixel);
 						for (int pixel = clippingRect.Left; pixel <= clippingRect.Right - 1; pixel++)
 						{
-							num1    = num3;
-							ulong blue  = (ulong) ( (long) ptr[num3++] & 255L );
-							ulong green = (ulong) ( (long) ptr[num3++] & 255L );
-							ulong red   = (ulong) ( (long) ptr[num3++] & 255L );
+							pixelStart = offset;
+							ulong blue  = ptr[offset++];
+							ulong green = ptr[offset++];
+							ulong red   = ptr[offset++];
 							// With the lookup table, each channel becomes a single table read.
-							if (flag4 && PreviewCache.UseLookupTable)
+							if (curveChanged && PreviewCache.UseLookupTable)
 							{
-								blue  = (ulong) ( (long) this.LevelMap[blue] & 255L );
-								green = (ulong) ( (long) this.LevelMap[green] & 255L );
-								red   = (ulong) ( (long) this.LevelMap[red] & 255L );
+								blue  = this.LevelMap[blue] & 255;
+								green = this.LevelMap[green] & 255;
+								red   = this.LevelMap[red] & 255;
 							}
-							else if (flag4)
+							else if (curveChanged)
 							{
 								// Without the table, a gamma of at least 0.01 raises each channel,
 								// scaled to 0..1, to the power 1/gamma. Smaller gamma values
 								// instead multiply by the ratio of the desired mean to the input
 								// mean. Results are capped at 255 and truncated rather than
 								// rounded.
-								float data           = (float)(this.keyframe.DesiredLuminance / this.keyframe.InputLuminance);
-								float num9           = (float)red;
-								float num10          = (float)green;
-								float num11          = (float)blue;
-								if((double)this.gamma >= 0.01)
+								float ratio          = (float)(this.keyframe.DesiredLuminance / this.keyframe.InputLuminance);
+								float redValue       = red;
+								float greenValue     = green;
+								float blueValue      = blue;
+								if (this.gamma >= 0.01)
 								{
-									double num12     = 1.0 / this.gamma;
-									double num13     = num9 / 255.0;
-									double num14     = num10 / 255.0;
-									double num15     = num11 / 255.0;
-									num9             = (float)(Math.Pow(num13, num12) * 255.0);
-									num10            = (float)(Math.Pow(num14, num12) * 255.0);
-									num11            = (float)(Math.Pow(num15, num12) * 255.0);
+									double exponent  = 1.0 / this.gamma;
+									redValue         = (float)(Math.Pow(redValue / 255.0, exponent) * 255.0);
+									greenValue       = (float)(Math.Pow(greenValue / 255.0, exponent) * 255.0);
+									blueValue        = (float)(Math.Pow(blueValue / 255.0, exponent) * 255.0);
 								}
 								else
 								{
-									num9             = data * num9;
-									num10            = data * num10;
-									num11            = data * num11;
+									redValue         = ratio * redValue;
+									greenValue       = ratio * greenValue;
+									blueValue        = ratio * blueValue;
 								}
-								if (num9 > 255f) num9 = 255f;
-								if (num10 > 255f) num10 = 255f;
-								if (num11 > 255f) num11 = 255f;
-								red   = (ulong)((double)num9 + 0.0) & 255uL;
-								green = (ulong)((double)num10 + 0.0) & 255uL;
-								blue  = (ulong)((double)num11 + 0.0) & 255uL;
+								if (redValue > 255f) redValue = 255f;
+								if (greenValue > 255f) greenValue = 255f;
+								if (blueValue > 255f) blueValue = 255f;
+								red   = (ulong)redValue & 255uL;
+								green = (ulong)greenValue & 255uL;
+								blue  = (ulong)blueValue & 255uL;
 							}
 							// Moves back to the start of the pixel to overwrite the three bytes
 							// just read.
-							num3             = num1;
-							ptr[num3++]      = (byte)(blue & 255uL);
-							ptr[num3++]      = (byte)(green & 255uL);
-							ptr[num3++]      = (byte)(red & 255uL);
-							if (updateHistogram && (pixel >= useMe.Left && pixel < useMe.Right) 
-                                && (line >= useMe.Top && line < useMe.Bottom))
+							offset           = pixelStart;
+							ptr[offset++]    = (byte)blue;
+							ptr[offset++]    = (byte)green;
+							ptr[offset++]    = (byte)red;
+							if (updateHistogram && (pixel >= measuredArea.Left && pixel < measuredArea.Right) 
+                                && (line >= measuredArea.Top && line < measuredArea.Bottom))
 							{
 								// Luminance uses the precomputed per-channel tables when they
 								// exist. Otherwise it uses weights 0.3, 0.59 and 0.11 plus 0.5 for
@@ -2384,34 +2380,34 @@ namespace App.Dialogs
 								// 0.5 = 125.
 								if (FenneRo.Histogram.initialized)
 								{
-									num6 = FenneRo.Histogram.lumRed[red] + FenneRo.Histogram.lumGreen[green] + FenneRo.Histogram.lumBlue[blue] + 0.5;
+									luminance = FenneRo.Histogram.lumRed[red] + FenneRo.Histogram.lumGreen[green] + FenneRo.Histogram.lumBlue[blue] + 0.5;
 								}
 								else
 								{
-									num6 = (double)red * 0.3 + (double)green * 0.59 + (double)blue * 0.11 + 0.5;
+									luminance = red * 0.3 + green * 0.59 + blue * 0.11 + 0.5;
 								}
 								outputHistogram.maxValue = Math.Min(Math.Max(
                                     outputHistogram.maxValue, (double)Math.Max(red, Math.Max(green, blue))), 255.0);
 								outputHistogram.maxRed = Math.Min(Math.Max(outputHistogram.maxRed, (double)red), 255.0);
 								outputHistogram.maxGreen = Math.Min(Math.Max(outputHistogram.maxGreen, (double)green), 255.0);
 								outputHistogram.maxBlue = Math.Min(Math.Max(outputHistogram.maxBlue, (double)blue), 255.0);
-								hIndex = (int)(num6) & 255;
+								hIndex = (int)luminance & 255;
 								if (hIndex > 255) hIndex = 255;
 								if (hIndex < 0) hIndex = 0;
 								// Black pixels are left out of the luminance counts and of the
-								// pixel total num5, so the mean and deviation describe only
+								// pixel total countedPixels, so the mean and deviation describe only
 								// non-black pixels. Zero channel values are likewise not counted
 								// per color.
 								if (hIndex != 0)
 								{
 									outputHistogram.luminanceCount[hIndex]++;
-									num5++;
+									countedPixels++;
 								}
 								if (outputHistogram.luminanceCount[hIndex] > outputHistogram.peakLuminance)
 								{
 									outputHistogram.peakLuminance = outputHistogram.luminanceCount[hIndex];
 								}
-								num4 += (ulong)((long)hIndex);
+								luminanceSum += (ulong)hIndex;
 								if (red > 0u)
 								{
 									outputHistogram.redCount[red]++;
@@ -2441,8 +2437,8 @@ namespace App.Dialogs
 								// plain mean of 150.
 								if (useWeightedAverage)
 								{
-									num7 += (double)hIndex * (double)hIndex;
-									num8 += (double)hIndex;
+									weightedSum += (double)hIndex * hIndex;
+									weightTotal += hIndex;
 								}
 							}
 						}
@@ -2452,13 +2448,13 @@ namespace App.Dialogs
 					{
 						// The plain mean divides the luminance sum by the number of non-black
 						// pixels. With none counted, the mean is 0.
-						if (useWeightedAverage && num8 > 0.0)
+						if (useWeightedAverage && weightTotal > 0.0)
 						{
-							outputHistogram.meanLuminance = num7 / num8;
+							outputHistogram.meanLuminance = weightedSum / weightTotal;
 						}
-						else if (num5 > 0u)
+						else if (countedPixels > 0u)
 						{
-							outputHistogram.meanLuminance = (double)num4 / (double)num5;
+							outputHistogram.meanLuminance = (double)luminanceSum / countedPixels;
 						}
 						else
 						{
@@ -2467,14 +2463,14 @@ namespace App.Dialogs
 						// stdDev is filled with the count-weighted sum of |level - mean| over all
 						// bins, divided by the non-black pixel total.
 						outputHistogram.stdDev = 0.0;
-						if (num5 > 0u)
+						if (countedPixels > 0u)
 						{
 							for (int i = 0; i < 256; i++)
 							{
 								outputHistogram.stdDev += (double)outputHistogram.luminanceCount[i] *
                                     Math.Abs( i - outputHistogram.meanLuminance	);
 							}
-							outputHistogram.stdDev /= num5;
+							outputHistogram.stdDev /= countedPixels;
 						}
 					}
 				}
@@ -2497,84 +2493,81 @@ namespace App.Dialogs
 			// Applies the same per-pixel correction as ApplyDeflickerAndMeasure to the whole
 			// bitmap in place, with no histogram or keyframe update.
 			Rectangle rectangle = FenneRo.Histogram.PixelRect(inputBitmap, areaRect);
-			ulong num1, num2, red, green, blue;
+			ulong offset, pixelStart, red, green, blue;
 			Rectangle clippingRect = new Rectangle (0, 0, inputBitmap.Width, inputBitmap.Height);
 
 			if (inputBitmap != null)
 			{
 				BitmapData bitmapData = inputBitmap.LockBits(new Rectangle(0, 0, inputBitmap.Width, inputBitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-				bool flag4;
+				bool curveChanged;
 				// Rebuilding the curve on every call keeps LevelMap, gain and gamma in step with
 				// the current keyframe and the static flags.
 				if (PreviewCache.UsePowerCurve)
 				{
-					flag4 = this.BuildPowerLookup();
+					curveChanged = this.BuildPowerLookup();
 				}
 				else if (PreviewCache.UseLinearCurve)
 				{
-                    flag4 = this.BuildStdDevLookup();
+                    curveChanged = this.BuildStdDevLookup();
 				}
 				else
 				{
-					flag4 = this.BuildLinearLookup();
+					curveChanged = this.BuildLinearLookup();
 				}
 
                 unsafe
                 {
-                    byte* ptr = (byte*)(void*)((IntPtr)bitmapData.Scan0);
+                    byte* ptr = (byte*)bitmapData.Scan0;
 
                     for (int line = clippingRect.Top; line <= clippingRect.Bottom - 1; line++)
 					{
-						num1        = (ulong)((long)line);
-						num1       *= (ulong)bitmapData.Stride;
-						num1       += (ulong)((long)clippingRect.Left * 4L);
+						offset      = (ulong)line;
+						offset     *= (ulong)bitmapData.Stride;
+						offset     += (ulong)(clippingRect.Left * BytesPerPixel);
 						for (int pixel = clippingRect.Left; pixel <= clippingRect.Right - 1; pixel++)
 						{
-							num2    = num1;
-							blue    = (ulong)((long)ptr[num1++] & 255L);
-							green   = (ulong)((long)ptr[num1++] & 255L);
-							red     = (ulong)((long)ptr[num1++] & 255L);
-							if (flag4 && PreviewCache.UseLookupTable)
+							pixelStart = offset;
+							blue    = ptr[offset++];
+							green   = ptr[offset++];
+							red     = ptr[offset++];
+							if (curveChanged && PreviewCache.UseLookupTable)
 							{
-								blue  = (ulong)((long)this.LevelMap[blue] & 255L);
-								green = (ulong)((long)this.LevelMap[green] & 255L);
-								red   = (ulong)((long)this.LevelMap[red] & 255L);
+								blue  = this.LevelMap[blue] & 255;
+								green = this.LevelMap[green] & 255;
+								red   = this.LevelMap[red] & 255;
 							}
-							else if (flag4)
+							else if (curveChanged)
 							{
-								float data          = (float)(this.keyframe.DesiredLuminance / this.keyframe.InputLuminance);
-								float num3          = (float)red;
-								float num4          = (float)green;
-								float num5          = (float)blue;
-								if ((double)this.gamma >= 0.01)
+								float ratio         = (float)(this.keyframe.DesiredLuminance / this.keyframe.InputLuminance);
+								float redValue      = red;
+								float greenValue    = green;
+								float blueValue     = blue;
+								if (this.gamma >= 0.01)
 								{
-									double num6     = 1.0 / this.gamma;
-									double num7     = num3 / 255.0;
-									double num8     = num4 / 255.0;
-									double num9     = num5 / 255.0;
-									num3            = (float)(Math.Pow(num7, num6) * 255.0);
-									num4            = (float)(Math.Pow(num8, num6) * 255.0);
-									num5            = (float)(Math.Pow(num9, num6) * 255.0);
+									double exponent = 1.0 / this.gamma;
+									redValue        = (float)(Math.Pow(redValue / 255.0, exponent) * 255.0);
+									greenValue      = (float)(Math.Pow(greenValue / 255.0, exponent) * 255.0);
+									blueValue       = (float)(Math.Pow(blueValue / 255.0, exponent) * 255.0);
 								}
 								else
 								{
-									num3            = data * num3;
-									num4            = data * num4;
-									num5            = data * num5;
+									redValue        = ratio * redValue;
+									greenValue      = ratio * greenValue;
+									blueValue       = ratio * blueValue;
 								}
-								if (num3 > 255f) num3 = 255f;
-								if (num4 > 255f) num4 = 255f;
-								if (num5 > 255f) num5 = 255f;
-								red             = (ulong)((double)num3 + 0.0) & 255uL;
-								green           = (ulong)((double)num4 + 0.0) & 255uL;
-                                blue            = (ulong)((double)num5 + 0.0) & 255uL;
+								if (redValue > 255f) redValue = 255f;
+								if (greenValue > 255f) greenValue = 255f;
+								if (blueValue > 255f) blueValue = 255f;
+								red             = (ulong)redValue & 255uL;
+								green           = (ulong)greenValue & 255uL;
+                                blue            = (ulong)blueValue & 255uL;
 							}
 							// Writes the corrected channels back over the bytes just read, in
 							// blue, green, red order.
-							num1            = num2;
-							ptr[num1++]     = (byte)(blue & 255uL);
-							ptr[num1++]     = (byte)(green & 255uL);
-							ptr[num1++]     = (byte)(red & 255uL);
+							offset          = pixelStart;
+							ptr[offset++]   = (byte)blue;
+							ptr[offset++]   = (byte)green;
+							ptr[offset++]   = (byte)red;
 						}
 					}
 					inputBitmap.UnlockBits(bitmapData);
