@@ -2341,19 +2341,19 @@ namespace App.Dialogs {
             // Both tabs edit clones of the option groups, so Cancel leaves the live options
             // untouched. On OK the main options are copied back and the timer interval is
             // recomputed.
-            OptionsUi.OptionsDialog ad = new OptionsUi.OptionsDialog();
-            OptionsUi.MainOptionsControl bb = new OptionsUi.MainOptionsControl();
-            bb.Options = (Options.MainOptions)options.mainOpts.Clone();
-            ad.AddTab("Main", bb.Panel);
-            OptionsUi.ImageOptionsControl hd = new OptionsUi.ImageOptionsControl();
-            hd.Options = (Options.ImageOptions)options.imageOpts.Clone();
-            ad.AddTab("Preview", hd.Panel);
+            OptionsUi.OptionsDialog dialog = new OptionsUi.OptionsDialog();
+            OptionsUi.MainOptionsControl mainOptions = new OptionsUi.MainOptionsControl();
+            mainOptions.Options = (Options.MainOptions)options.mainOpts.Clone();
+            dialog.AddTab("Main", mainOptions.Panel);
+            OptionsUi.ImageOptionsControl imageOptions = new OptionsUi.ImageOptionsControl();
+            imageOptions.Options = (Options.ImageOptions)options.imageOpts.Clone();
+            dialog.AddTab("Preview", imageOptions.Panel);
 
-            DialogResult dr = ad.ShowDialog();
-            if (dr == DialogResult.OK) {
-                options.mainOpts = (Options.MainOptions)bb.Options.Clone();
+            DialogResult result = dialog.ShowDialog();
+            if (result == DialogResult.OK) {
+                options.mainOpts = (Options.MainOptions)mainOptions.Options.Clone();
                 try {
-                    previewTimer.Interval = 1000 / hd.Options.PreviewFrameRate;
+                    previewTimer.Interval = 1000 / imageOptions.Options.PreviewFrameRate;
                 } catch {
                 }
                 // The comparison must run before imageOpts is overwritten below, or the old and
@@ -2361,13 +2361,13 @@ namespace App.Dialogs {
                 bool itemsChanged = false;
 
                 // if preview settings changed then recalculate
-                if ((hd.Options.PreviewWidth != options.imageOpts.PreviewWidth) ||
-                    (hd.Options.PreviewMaxImageCount != options.imageOpts.PreviewMaxImageCount) ||
-                    (hd.Options.MaxImageCount != options.imageOpts.MaxImageCount)) {
+                if ((imageOptions.Options.PreviewWidth != options.imageOpts.PreviewWidth) ||
+                    (imageOptions.Options.PreviewMaxImageCount != options.imageOpts.PreviewMaxImageCount) ||
+                    (imageOptions.Options.MaxImageCount != options.imageOpts.MaxImageCount)) {
                     itemsChanged = true;
                 }
 
-                options.imageOpts = (Options.ImageOptions)hd.Options.Clone();
+                options.imageOpts = (Options.ImageOptions)imageOptions.Options.Clone();
 
                 // A change in preview width or image limits invalidates the cached previews.
                 // Keyframes are stored first so the rescan can restore them.
@@ -2392,17 +2392,17 @@ namespace App.Dialogs {
             // With prompt set, the project may first be saved and closed through CloseProject. A
             // Cancel result skips writing the options and is returned, so the caller can stop the
             // exit. Errors while saving the options are ignored.
-            DialogResult dialogresult1 = DialogResult.No;
+            DialogResult result = DialogResult.No;
             if (prompt) {
-                dialogresult1 = this.CloseProject(true, true);
+                result = this.CloseProject(true, true);
             }
-            if (dialogresult1 != DialogResult.Cancel) {
+            if (result != DialogResult.Cancel) {
                 try {
                     options.OptsSave();
                 } catch (Exception) {
                 }
             }
-            return dialogresult1;
+            return result;
         }
 
         // routine to write debug info
@@ -2578,15 +2578,15 @@ namespace App.Dialogs {
         private DialogResult PromptSave() {
             // Asks only when a project exists and has unsaved changes; otherwise it returns No, so
             // callers go on without saving.
-            DialogResult dialogResult1 = DialogResult.No;
+            DialogResult result = DialogResult.No;
             if ((CurrentProject != null) && CurrentProject.changed) {
-                dialogResult1 = MessageBox.Show(
+                result = MessageBox.Show(
                     string.Format("Save {0} before closing?", CurrentProject.PathName),
                     string.Format("{0} project has been changed", System.Reflection.Assembly.GetExecutingAssembly().GetName().Name),
                     MessageBoxButtons.YesNoCancel
                 );
             }
-            return dialogResult1;
+            return result;
         }
 
 
@@ -2600,29 +2600,29 @@ namespace App.Dialogs {
             // path first; Yes and No both replace it with a new project unless keepCurrentProject
             // is set. With prompt false a changed project is saved without asking. The result is
             // returned so exit paths can stop on Cancel.
-            DialogResult dialogResult1 = DialogResult.No;
+            DialogResult result = DialogResult.No;
 
             // if in prompt mode and the project has changed then prompt
             if ((CurrentProject != null) && CurrentProject.changed) {
                 if (prompt) {
-                    dialogResult1 = PromptSave();
+                    result = PromptSave();
                 } else {
                     // save and continue
-                    dialogResult1 = DialogResult.Yes;
+                    result = DialogResult.Yes;
                 }
             }
 
             // cancel if user opted out
-            if (dialogResult1 != DialogResult.Cancel) {
+            if (result != DialogResult.Cancel) {
                 // save changed project
-                if (dialogResult1 == DialogResult.Yes) {
+                if (result == DialogResult.Yes) {
                     SaveProject(CurrentProject.PathName);
                 }
                 if (!keepCurrentProject) {
                     NewProject();
                 }
             }
-            return dialogResult1;
+            return result;
         }
 
         /// <summary>
@@ -2634,19 +2634,19 @@ namespace App.Dialogs {
             // Counts every file regardless of extension, recursing into subfolders only when
             // asked. Any error returns the count reached so far, for example 0 for a missing
             // folder. ScanFolder uses the result only to size its progress bar.
-            int num = 0;
+            int count = 0;
             try {
-                DirectoryInfo dirInfo1 = new DirectoryInfo(sourceFolder);
-                FileInfo[] fileInfo1 = dirInfo1.GetFiles();
-                num = fileInfo1.GetLength(0);
+                DirectoryInfo dirInfo = new DirectoryInfo(sourceFolder);
+                FileInfo[] files = dirInfo.GetFiles();
+                count = files.GetLength(0);
                 if (includeSubfolders) {
-                    foreach (DirectoryInfo di in dirInfo1.GetDirectories()) {
-                        num += CountFiles(di.FullName, includeSubfolders);
+                    foreach (DirectoryInfo di in dirInfo.GetDirectories()) {
+                        count += CountFiles(di.FullName, includeSubfolders);
                     }
                 }
             } catch {
             }
-            return num;
+            return count;
         }
 
 
@@ -2670,9 +2670,9 @@ namespace App.Dialogs {
                 scanWorker.CancelAsync();
 
                 // get the image files from the folder
-                DirectoryInfo dirInfo1 = new DirectoryInfo(CurrentProject.Setup.SourceFolder);
-                folderPath = String.Copy(dirInfo1.FullName);
-                folderName = String.Copy(dirInfo1.Name);
+                DirectoryInfo dirInfo = new DirectoryInfo(CurrentProject.Setup.SourceFolder);
+                folderPath = String.Copy(dirInfo.FullName);
+                folderName = String.Copy(dirInfo.Name);
                 fileCount = 0;
                 // New lists and cleared selections mean nothing from the previous folder stays
                 // reachable. Keyframes survive only through the project's snapshot taken before
@@ -2733,8 +2733,8 @@ namespace App.Dialogs {
             }
 
             try {
-                DirectoryInfo dirInfo1 = new DirectoryInfo(pathName);
-                FileInfo[] fileList = dirInfo1.GetFiles();
+                DirectoryInfo dirInfo = new DirectoryInfo(pathName);
+                FileInfo[] fileList = dirInfo.GetFiles();
                 foreach (FileInfo fi in fileList) {
 
                     bool bIgnore = false;
@@ -3112,14 +3112,14 @@ namespace App.Dialogs {
             if (!e.Cancelled) {
                 if (processState == ProcessState.COUNTED) {
                     processState = ProcessState.SCANNED;
-                    bool anyfiletype =
+                    bool isJpeg =
                         (String.Compare(".jpg", CurrentProject.Setup.FileExtension, true) == 0) ||
                         (String.Compare(".jpeg", CurrentProject.Setup.FileExtension, true) == 0) ||
                         (String.Compare(".jpe", CurrentProject.Setup.FileExtension, true) == 0);
-                    bool camera_raw =
+                    bool isRaw =
                         (String.Compare(".crw", CurrentProject.Setup.FileExtension, true) == 0) ||
                         (String.Compare(".cr2", CurrentProject.Setup.FileExtension, true) == 0);
-                    if (!anyfiletype && !camera_raw) {
+                    if (!isJpeg && !isRaw) {
                         processState = ProcessState.ANALYZED;
                     }
                 } else if (processState == ProcessState.SCANNED) {
@@ -3435,7 +3435,7 @@ namespace App.Dialogs {
             int count = 0;
             int denominator = images.Count;
 
-            FenneRo.ImageLog im0 = new FenneRo.ImageLog();
+            FenneRo.ImageLog renderLog = new FenneRo.ImageLog();
             string outputName;
             string outfolder = CurrentProject.Setup.DestFolder;
             // Without a destination folder, the output goes to a sibling of the source named
@@ -3455,7 +3455,7 @@ namespace App.Dialogs {
             // Name pattern for renaming. A prefix of "IMG_" with 4 digits gives "IMG_{0:d4}", so
             // the seventh image becomes "IMG_0007".
             string formatNumber = filePrefix + "{0:d" + digits + "}";
-            ImageCodecInfo inforet = GetEncoderInfo("image/jpeg");
+            ImageCodecInfo jpegCodec = GetEncoderInfo("image/jpeg");
 
             string fileName = "";
             try {
@@ -3481,7 +3481,7 @@ namespace App.Dialogs {
 
                     try {
                         count++;
-                        FenneRo.ImageInfo imtmp = (FenneRo.ImageInfo)image.Info.Clone();
+                        FenneRo.ImageInfo info = (FenneRo.ImageInfo)image.Info.Clone();
                         // Renamed files are numbered from 1 in list order; otherwise the source
                         // base name is kept and only the extension changes.
                         if (CurrentProject.Setup.Rename) {
@@ -3507,34 +3507,34 @@ namespace App.Dialogs {
                         // open as long as the Image needs it and release stream, image and copy
                         // once the file is saved.
                         if (image.ImageIsRAW) {
-                            using (Bitmap bitmap0 = CanonSdk.LoadBitmap(image, false, 0)) {
+                            using (Bitmap bitmap = CanonSdk.LoadBitmap(image, false, 0)) {
                                 this.SaveOutputImage(
-                                    bitmap0,
+                                    bitmap,
                                     image,
                                     fullPath,
                                     CurrentProject.Setup.JpegQuality,
-                                    inforet
+                                    jpegCodec
                                 );
                             }
                         } else {
                             using (FileStream fs = new FileStream(image.FullName, FileMode.Open, FileAccess.Read))
-                            using (Image tmpimg = Image.FromStream(fs))
-                            using (Bitmap bitmap0 = new Bitmap(tmpimg)) {
+                            using (Image sourceImage = Image.FromStream(fs))
+                            using (Bitmap bitmap = new Bitmap(sourceImage)) {
                                 this.SaveOutputImage(
-                                    bitmap0,
+                                    bitmap,
                                     image,
                                     fullPath,
                                     CurrentProject.Setup.JpegQuality,
-                                    inforet
+                                    jpegCodec
                                 );
                             }
                         }
 
                         // The log entry for this output records its base name with the project's
                         // input extension and its 1-based render number.
-                        imtmp.fileName = String.Format("{0}{1}", outputName, CurrentProject.Setup.FileExtension);
-                        imtmp.imageNumber = count;
-                        im0.list.Add(imtmp);
+                        info.fileName = String.Format("{0}{1}", outputName, CurrentProject.Setup.FileExtension);
+                        info.imageNumber = count;
+                        renderLog.list.Add(info);
 
                         worker.ReportProgress(Convert.ToInt32(count * (100.0 / denominator)));
                         if (worker.CancellationPending) {
@@ -3569,7 +3569,7 @@ namespace App.Dialogs {
                 // The finally block writes the log after success, an error or a cancel (the cancel
                 // returns from inside the try), so the log always lists the files actually
                 // written. A log that cannot be written is reported with any render error.
-                if (!im0.SaveImageLog(imageLogPath)) {
+                if (!renderLog.SaveImageLog(imageLogPath)) {
                     renderError += string.Format("Error saving {0}", imageLogPath);
                 }
             }
@@ -3717,9 +3717,9 @@ namespace App.Dialogs {
             // info, in invariant format as an edited sidecar holds them. It also records fixed
             // values for quality and shooting mode. Write errors are ignored, so a read-only
             // folder just produces no file.
-            string l5 = String.Format("      <lrt:Aperture>{0}</lrt:Aperture>", image.Info.AvValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            string l6 = String.Format("      <lrt:ShutterSpeed>{0}</lrt:ShutterSpeed>", image.Info.TvValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            string l7 = String.Format("      <lrt:Iso>{0}</lrt:Iso>", image.Info.ISOValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            string apertureLine = String.Format("      <lrt:Aperture>{0}</lrt:Aperture>", image.Info.AvValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            string shutterSpeedLine = String.Format("      <lrt:ShutterSpeed>{0}</lrt:ShutterSpeed>", image.Info.TvValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            string isoLine = String.Format("      <lrt:Iso>{0}</lrt:Iso>", image.Info.ISOValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.AppendLine("<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>");
@@ -3727,9 +3727,9 @@ namespace App.Dialogs {
             stringBuilder.AppendLine("  <rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\">");
             stringBuilder.AppendLine("    <rdf:Description rdf:about=\"\"");
             stringBuilder.AppendLine("        xmlns:lrt=\"http://lrtimelapse.com/\">");
-            stringBuilder.AppendLine(l5);
-            stringBuilder.AppendLine(l6);
-            stringBuilder.AppendLine(l7);
+            stringBuilder.AppendLine(apertureLine);
+            stringBuilder.AppendLine(shutterSpeedLine);
+            stringBuilder.AppendLine(isoLine);
             stringBuilder.AppendLine("      <lrt:Quality>RAW</lrt:Quality>");
             stringBuilder.AppendLine("      <lrt:ShootingMode>Manual</lrt:ShootingMode>");
             stringBuilder.AppendLine("    </rdf:Description>");
@@ -3738,10 +3738,10 @@ namespace App.Dialogs {
             stringBuilder.AppendLine("<?xpacket end=\"w\"?>");
 
             try {
-                FileInfo fileinfo1 = new FileInfo(s);
-                StreamWriter streamwriter1 = fileinfo1.CreateText();
-                streamwriter1.Write(stringBuilder.ToString());
-                streamwriter1.Close();
+                FileInfo fileInfo = new FileInfo(s);
+                StreamWriter writer = fileInfo.CreateText();
+                writer.Write(stringBuilder.ToString());
+                writer.Close();
             } catch (Exception) {
             }
         }
@@ -3752,16 +3752,16 @@ namespace App.Dialogs {
             // Replaces a sidecar with the given lines, deleting any existing file first; errors
             // are ignored.
             try {
-                FileInfo fileinfo1 = new FileInfo(s);
-                if (fileinfo1.Exists) {
-                    fileinfo1.Delete();
+                FileInfo fileInfo = new FileInfo(s);
+                if (fileInfo.Exists) {
+                    fileInfo.Delete();
                 }
-                fileinfo1 = new FileInfo(s);
-                StreamWriter streamwriter1 = fileinfo1.CreateText();
+                fileInfo = new FileInfo(s);
+                StreamWriter writer = fileInfo.CreateText();
                 foreach (string sxmp in xmp) {
-                    streamwriter1.WriteLine(sxmp);
+                    writer.WriteLine(sxmp);
                 }
-                streamwriter1.Close();
+                writer.Close();
             } catch (Exception) {
             }
         }
@@ -3792,13 +3792,13 @@ namespace App.Dialogs {
             try {
                 foreach (PreviewCache image in images) {
 
-                    string fits = image.FullName.ToUpper();
+                    string upperName = image.FullName.ToUpper();
                     string xmpName = "";
                     bool bProcess = false;
-                    if (fits.EndsWith(".CR2")) {
+                    if (upperName.EndsWith(".CR2")) {
                         bProcess = true;
                         xmpName = Path.ChangeExtension(image.FullName, ".XMP");
-                    } else if (fits.EndsWith(".CRW")) {
+                    } else if (upperName.EndsWith(".CRW")) {
                         bProcess = true;
                         xmpName = Path.ChangeExtension(image.FullName, ".XMP");
                     }
@@ -3827,7 +3827,7 @@ namespace App.Dialogs {
                                 image.Info.ISOValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
                             string xmpShootingMode = string.Format("      lrt:ShootingMode=\"{0}\"",
                                 image.Info.AEMode);
-                            ArrayList arraylist = new ArrayList();
+                            ArrayList lines = new ArrayList();
                             bool modified = false;
                             try {
                                 using (StreamReader sr = new StreamReader(xmpName)) {
@@ -3863,13 +3863,13 @@ namespace App.Dialogs {
                                             sline = string.Copy(xmpShootingMode);
                                             modified = true;
                                         }
-                                        arraylist.Add(sline);
+                                        lines.Add(sline);
                                     }
                                 }
                                 // The file is rewritten only when at least one line was replaced,
                                 // so a sidecar without these fields is left untouched.
                                 if (modified) {
-                                    this.WriteXmpFile(xmpName, arraylist);
+                                    this.WriteXmpFile(xmpName, lines);
                                 }
                             } catch (Exception) {
                             }
@@ -4009,9 +4009,9 @@ namespace App.Dialogs {
                 for (int m = i1; m <= i2; m++) {
                     image = (PreviewCache)images[m];
 
-                    int pointSum_frameCount = 0;
-                    double pointSum_luminanceInput = 0;
-                    double pointStdDevSum = 0;
+                    int frameCount = 0;
+                    double luminanceSum = 0;
+                    double stdDevSum = 0;
 
                     smoothingFrames = image.Keyframe.NumberSmoothingFrames;
                     // if the region extends past the next keyframe then reduce the smoothing
@@ -4021,21 +4021,21 @@ namespace App.Dialogs {
 
                     // loop over region around current frame and add up the luminance
                     for (int n = -smoothingFrames; n <= smoothingFrames; n++) {
-                        int m2 = m + n;
+                        int neighborIndex = m + n;
 
                         // skip images outside of the range
-                        if ((m2 >= firstIndex) && (m2 <= lastIndex)) {
-                            PreviewCache neighbor = (PreviewCache)images[m2];
-                            pointSum_luminanceInput += neighbor.Keyframe.InputLuminance;
-                            pointStdDevSum += neighbor.Keyframe.InputStdDev;
-                            pointSum_frameCount++;
+                        if ((neighborIndex >= firstIndex) && (neighborIndex <= lastIndex)) {
+                            PreviewCache neighbor = (PreviewCache)images[neighborIndex];
+                            luminanceSum += neighbor.Keyframe.InputLuminance;
+                            stdDevSum += neighbor.Keyframe.InputStdDev;
+                            frameCount++;
                         }
                     }
 
                     // A window with no frames in range keeps the frame's own input values.
-                    if (pointSum_frameCount > 0) {
-                        image.Keyframe.DesiredLuminance = pointSum_luminanceInput / pointSum_frameCount;
-                        image.Keyframe.DesiredStdDev = pointStdDevSum / pointSum_frameCount;
+                    if (frameCount > 0) {
+                        image.Keyframe.DesiredLuminance = luminanceSum / frameCount;
+                        image.Keyframe.DesiredStdDev = stdDevSum / frameCount;
                     } else {
                         image.Keyframe.DesiredLuminance = image.Keyframe.InputLuminance;
                         image.Keyframe.DesiredStdDev = image.Keyframe.InputStdDev;
@@ -4054,14 +4054,14 @@ namespace App.Dialogs {
             // values unless it is itself a keyframe.
             k2 = Math.Min(k2, images.Count - 1);
 
-            PreviewCache imageIndex1 = (PreviewCache)images[k1];
-            PreviewCache imageIndex2 = (PreviewCache)images[k2];
-            PreviewCache imageMiddle = (PreviewCache)images[k2];
+            PreviewCache startImage = (PreviewCache)images[k1];
+            PreviewCache endImage = (PreviewCache)images[k2];
+            PreviewCache image = (PreviewCache)images[k2];
 
-            double luminance1 = imageIndex1.Keyframe.KeyframeLuminance;
-            double luminance2 = imageIndex2.Keyframe.KeyframeLuminance;
-            double stdDev1 = imageIndex1.Keyframe.KeyframeStdDev;
-            double stdDev2 = imageIndex2.Keyframe.KeyframeStdDev;
+            double luminance1 = startImage.Keyframe.KeyframeLuminance;
+            double luminance2 = endImage.Keyframe.KeyframeLuminance;
+            double stdDev1 = startImage.Keyframe.KeyframeStdDev;
+            double stdDev2 = endImage.Keyframe.KeyframeStdDev;
 
             // must be at least one frame in between to compute anything
             if (k2 > k1) {
@@ -4072,12 +4072,12 @@ namespace App.Dialogs {
                 for (int j = k1; j <= k2; j++) {
                     double luminance = luminance1 + (j - k1) * luminanceDiff / (k2 - k1);
                     double stdDev = stdDev1 + (j - k1) * stdDevDiff / (k2 - k1);
-                    imageMiddle = (PreviewCache)images[j];
-                    imageMiddle.Keyframe.DesiredLuminance = luminance;
-                    imageMiddle.Keyframe.DesiredStdDev = stdDev;
+                    image = (PreviewCache)images[j];
+                    image.Keyframe.DesiredLuminance = luminance;
+                    image.Keyframe.DesiredStdDev = stdDev;
                 }
             }
-            return imageMiddle.Keyframe.DesiredLuminance;
+            return image.Keyframe.DesiredLuminance;
         }
 
         // leave the images unchanged
@@ -4085,13 +4085,13 @@ namespace App.Dialogs {
             // Makes the input values the targets for every frame from k1 to k2 inclusive, so
             // SaveOutputImage skips those frames.
             k2 = Math.Min(k2, images.Count - 1);
-            PreviewCache imu = (PreviewCache)images[k2];
+            PreviewCache image = (PreviewCache)images[k2];
             for (int j = k1; j <= k2; j++) {
-                imu = (PreviewCache)images[j];
-                imu.Keyframe.DesiredLuminance = imu.Keyframe.InputLuminance;
-                imu.Keyframe.DesiredStdDev = imu.Keyframe.InputStdDev;
+                image = (PreviewCache)images[j];
+                image.Keyframe.DesiredLuminance = image.Keyframe.InputLuminance;
+                image.Keyframe.DesiredStdDev = image.Keyframe.InputStdDev;
             }
-            return imu.Keyframe.DesiredLuminance;
+            return image.Keyframe.DesiredLuminance;
         }
 
 
@@ -4120,33 +4120,33 @@ namespace App.Dialogs {
 
             k1 = 0;
             for (; k1 < images.Count; k1 = k2) {
-                PreviewCache imu = (PreviewCache)images[k1];
+                PreviewCache image = (PreviewCache)images[k1];
 
                 k2 = k1 + 1;
                 while ((k2 < images.Count) && !((PreviewCache)images[k2]).Keyframe.Active) {
                     k2++;
                 }
 
-                if (imu.Keyframe.Method == FenneRo.Keyframe.DeflickerMethod.LINEAR) {
+                if (image.Keyframe.Method == FenneRo.Keyframe.DeflickerMethod.LINEAR) {
                     this.InterpolateKeyframes(k1, k2);
-                } else if (imu.Keyframe.Method == FenneRo.Keyframe.DeflickerMethod.SHIFT) {
+                } else if (image.Keyframe.Method == FenneRo.Keyframe.DeflickerMethod.SHIFT) {
                     this.InterpolateKeyframes(k1, k2);
-                } else if (imu.Keyframe.Method == FenneRo.Keyframe.DeflickerMethod.NOCHANGE) {
+                } else if (image.Keyframe.Method == FenneRo.Keyframe.DeflickerMethod.NOCHANGE) {
                     this.KeepUnchanged(k1, k2);
                 }
             }
 
             k1 = 0;
             for (; k1 < images.Count; k1 = k2) {
-                PreviewCache imu = (PreviewCache)images[k1];
+                PreviewCache image = (PreviewCache)images[k1];
 
                 k2 = k1 + 1;
                 while ((k2 < images.Count) && !((PreviewCache)images[k2]).Keyframe.Active) {
                     k2++;
                 }
 
-                if (imu.Keyframe.Method == FenneRo.Keyframe.DeflickerMethod.SMOOTHING) {
-                    this.ApplySmoothing(k1, k2, imu.Keyframe.NumberSmoothingFrames - 1);
+                if (image.Keyframe.Method == FenneRo.Keyframe.DeflickerMethod.SMOOTHING) {
+                    this.ApplySmoothing(k1, k2, image.Keyframe.NumberSmoothingFrames - 1);
                 }
             }
 
@@ -4328,10 +4328,10 @@ namespace App.Dialogs {
             Graphics graphics = e.Graphics;
 
             // draw the image
-            PreviewCache imageIndex = selectedImage;
+            PreviewCache image = selectedImage;
 
             // Without a selected image or its preview bitmap, a grey "No image" panel is drawn.
-            if ((imageIndex == null) || (imageIndex.BmPreview == null)) {
+            if ((image == null) || (image.BmPreview == null)) {
                 // show standard gray background when no image
                 graphics.Clear(Color.Gray);
                 DrawCenteredText(graphics, "No image", panel.Width, panel.Height, Color.Gray);
@@ -4341,9 +4341,9 @@ namespace App.Dialogs {
             try {
 
                 // update filename and image settings
-                if (imageIndex.Info != null) {
-                    labelPreviewName.Text = imageIndex.Info.fileName + ", " + imageIndex.Info.timeShutterReleaseSent.ToString("G") + String.Format(" ({0}x{1})", imageIndex.Size.Width, imageIndex.Size.Height);
-                    labelPreviewSettings.Text = imageIndex.Info.SettingString() + ", " + imageIndex.Info.ExposureString();
+                if (image.Info != null) {
+                    labelPreviewName.Text = image.Info.fileName + ", " + image.Info.timeShutterReleaseSent.ToString("G") + String.Format(" ({0}x{1})", image.Size.Width, image.Size.Height);
+                    labelPreviewSettings.Text = image.Info.SettingString() + ", " + image.Info.ExposureString();
                 } else {
                     labelPreviewName.Text = "...";
                     labelPreviewSettings.Text = "...";
@@ -4352,21 +4352,21 @@ namespace App.Dialogs {
                 // clear panel
                 graphics.Clear(Color.Gray);
 
-                Bitmap bitmap = imageIndex.BmPreview;
+                Bitmap bitmap = image.BmPreview;
                 bool showInput = true;
                 bool invalidOutputImage = false;
 
                 // see if we're supposed to show the input or the output
                 if (sender == graphPanel) {
                     if ((int)processState >= (int)ProcessState.ANALYZED) {
-                        bitmap = imageIndex.BmOutput;
+                        bitmap = image.BmOutput;
                         showInput = false;
                         if (bitmap != null) {
-                            if (imageIndex.PreviewValid) {
+                            if (image.PreviewValid) {
                                 if (CurrentProject.Setup.OverlayInfo) {
                                     // drawn on a copy, so the cached output gains no band per paint
                                     bitmap = new Bitmap(bitmap);
-                                    DrawSettingsOverlay(imageIndex, bitmap);
+                                    DrawSettingsOverlay(image, bitmap);
                                 }
                             } else {
                                 invalidOutputImage = true;
@@ -4482,8 +4482,8 @@ namespace App.Dialogs {
 
             Graphics graphics = e.Graphics;
 
-            PreviewCache imageIndex = selectedImage;
-            if ((imageIndex == null) || (imageIndex.BmPreview == null)) {
+            PreviewCache image = selectedImage;
+            if ((image == null) || (image.BmPreview == null)) {
                 // show standard gray background when no image
                 graphics.Clear(Color.Gray);
                 DrawCenteredText(graphics, "Image info not available", panel.Width, panel.Height, Color.Gray);
@@ -4491,9 +4491,9 @@ namespace App.Dialogs {
             }
 
             // update filename and image settings
-            if (imageIndex.Info != null) {
-                labelPreviewName.Text = imageIndex.Info.fileName + ", " + imageIndex.Info.timeShutterReleaseSent.ToString("G") + String.Format(" ({0}x{1})", imageIndex.Size.Width, imageIndex.Size.Height);
-                labelPreviewSettings.Text = imageIndex.Info.SettingString() + ", " + imageIndex.Info.ExposureString();
+            if (image.Info != null) {
+                labelPreviewName.Text = image.Info.fileName + ", " + image.Info.timeShutterReleaseSent.ToString("G") + String.Format(" ({0}x{1})", image.Size.Width, image.Size.Height);
+                labelPreviewSettings.Text = image.Info.SettingString() + ", " + image.Info.ExposureString();
             } else {
                 labelPreviewName.Text = "...";
                 labelPreviewSettings.Text = "...";
@@ -4502,8 +4502,8 @@ namespace App.Dialogs {
             // clear panel
             graphics.Clear(Color.Gray);
             int imageNumber = 0;
-            if (imageIndex != null && imageIndex.Info != null) {
-                imageNumber = imageIndex.Info.imageNumber;
+            if (image != null && image.Info != null) {
+                imageNumber = image.Info.imageNumber;
             }
             FenneRo.ImageLog.Draw(imageLog, imageNumber, graphics, 0, 0, panel.Width, panel.Height);
         }
@@ -4561,8 +4561,8 @@ namespace App.Dialogs {
             int height = p.Height;
             Graphics g = e.Graphics;
 
-            PreviewCache im_2 = selectedImage;
-            if ((CurrentProject == null) || (im_2 == null) || (im_2.BmPreview == null)) {
+            PreviewCache image = selectedImage;
+            if ((CurrentProject == null) || (image == null) || (image.BmPreview == null)) {
                 // show standard gray background when no image
                 g.FillRectangle(Brushes.Gray, 0, 0, width, height);
                 g.DrawRectangle(new Pen(Brushes.DarkBlue), 0, 0, width - 1, height - 1);
@@ -4570,7 +4570,7 @@ namespace App.Dialogs {
             }
 
             try {
-                FenneRo.Histogram histogram = im_2.Histogram;
+                FenneRo.Histogram histogram = image.Histogram;
                 double luminanceMean = 0;
                 double stdDev = 0;
                 ulong colorMax = 0;
@@ -4632,7 +4632,7 @@ namespace App.Dialogs {
                     // The output histogram is drawn only while previewing or after a preview, with
                     // its own peak feeding the shared maximum.
                     if ((processState == ProcessState.PREVIEWING) || (processState == ProcessState.PREVIEWED)) {
-                        histogram = im_2.HistogramOutput;
+                        histogram = image.HistogramOutput;
                         if (histogram != null) {
                             colorMax = histogram.peakColorCount;
                             if (CurrentProject.Setup.AutoScaleHistogram) {
@@ -4681,7 +4681,7 @@ namespace App.Dialogs {
                         // histogram correction curve
                         if (options.imageOpts.DisplayHistogramCorrectionCurve) {
                             for (int i = 0; i < 256; i++) {
-                                points[i].Y = (int)(height - (long)((ulong)((long)im_2.LevelMap[i] * height) / 255ul));
+                                points[i].Y = (int)(height - (long)((ulong)((long)image.LevelMap[i] * height) / 255ul));
                             }
                             g.DrawPolygon(new Pen(Brushes.Black), points);
                         }
@@ -4693,43 +4693,43 @@ namespace App.Dialogs {
                     string gs;
 
                     if (CurrentProject.Setup.UseShift) {
-                        gs = String.Format("Input luminance = {0:n1}, spread = {1:n2}", im_2.HistData.MeanLuminance, im_2.HistData.StdDev);
+                        gs = String.Format("Input luminance = {0:n1}, spread = {1:n2}", image.HistData.MeanLuminance, image.HistData.StdDev);
                     } else {
-                        gs = String.Format("Input luminance = {0:n1}", im_2.HistData.MeanLuminance);
+                        gs = String.Format("Input luminance = {0:n1}", image.HistData.MeanLuminance);
                     }
                     g.DrawString(
                         gs, font,
                         new SolidBrush(Color.Yellow),
                         0, 0);
-                    float addy18 = 0;
+                    float textY = 0;
 
                     // clip percentages in red, green and blue
                     if (histogram != null) {
                         if (histogram.pixelRedClip > 0) {
                             gs = String.Format(" {0:n2}% red clipped", histogram.pixelRedClip * 100.0 / histogram.pixelCount);
-                            SizeF size18 = g.MeasureString(gs, font);
+                            SizeF textSize = g.MeasureString(gs, font);
                             g.DrawString(
                                 gs, font,
                                 new SolidBrush(Color.OrangeRed),
-                                width - size18.Width, addy18);
-                            addy18 += 12;
+                                width - textSize.Width, textY);
+                            textY += 12;
                         }
                         if (histogram.pixelGreenClip > 0) {
                             gs = String.Format(" {0:n2}% green clipped", histogram.pixelGreenClip * 100.0 / histogram.pixelCount);
-                            SizeF size18 = g.MeasureString(gs, font);
+                            SizeF textSize = g.MeasureString(gs, font);
                             g.DrawString(
                                 gs, font,
                                 new SolidBrush(Color.Lime),
-                                width - size18.Width, addy18);
-                            addy18 += 12;
+                                width - textSize.Width, textY);
+                            textY += 12;
                         }
                         if (histogram.pixelBlueClip > 0) {
                             gs = String.Format(" {0:n2}% blue clipped", histogram.pixelBlueClip * 100.0 / histogram.pixelCount);
-                            SizeF size18 = g.MeasureString(gs, font);
+                            SizeF textSize = g.MeasureString(gs, font);
                             g.DrawString(
                                 gs, font,
                                 new SolidBrush(Color.LightBlue),
-                                width - size18.Width, addy18);
+                                width - textSize.Width, textY);
                         }
                     }
 
@@ -4737,9 +4737,9 @@ namespace App.Dialogs {
                     // PREVIEWING on. Spread values are added only when shift correction is on.
                     if ((int)processState >= (int)ProcessState.ANALYZED) {
                         if (CurrentProject.Setup.UseShift) {
-                            gs = String.Format("Desired luminance = {0:n1}, spread = {1:n2}", im_2.Keyframe.DesiredLuminance, im_2.Keyframe.DesiredStdDev);
+                            gs = String.Format("Desired luminance = {0:n1}, spread = {1:n2}", image.Keyframe.DesiredLuminance, image.Keyframe.DesiredStdDev);
                         } else {
-                            gs = String.Format("Desired luminance = {0:n1}", im_2.Keyframe.DesiredLuminance);
+                            gs = String.Format("Desired luminance = {0:n1}", image.Keyframe.DesiredLuminance);
                         }
                         g.DrawString(
                             gs, font,
@@ -4763,14 +4763,14 @@ namespace App.Dialogs {
                     // Yellow triangle on the bottom edge at the input mean, at x = mean × width /
                     // 256.
                     Point[] triangle = new Point[4];
-                    int north = (int)im_2.HistData.MeanLuminance * width / 256;
-                    int south = height - 1;
-                    triangle[0].X = north;
-                    triangle[0].Y = south;
-                    triangle[1].X = north + triangleSize;
-                    triangle[1].Y = south - triangleSize;
-                    triangle[2].X = north - triangleSize;
-                    triangle[2].Y = south - triangleSize;
+                    int x = (int)image.HistData.MeanLuminance * width / 256;
+                    int y = height - 1;
+                    triangle[0].X = x;
+                    triangle[0].Y = y;
+                    triangle[1].X = x + triangleSize;
+                    triangle[1].Y = y - triangleSize;
+                    triangle[2].X = x - triangleSize;
+                    triangle[2].Y = y - triangleSize;
                     triangle[3].X = triangle[0].X;
                     triangle[3].Y = triangle[0].Y;
                     g.FillPolygon(Brushes.Yellow, triangle, System.Drawing.Drawing2D.FillMode.Winding);
@@ -4832,31 +4832,31 @@ namespace App.Dialogs {
             foreach (PreviewCache image in images) {
                 if (image.Keyframe.Active) {
                     int size = 5;
-                    Point[] d = new Point[5];
+                    Point[] diamond = new Point[5];
                     // get x position
-                    int x2 = i * width / count;
+                    int x = i * width / count;
                     // limit the luminance to the set range
-                    double x3 = Math.Min(maximum, Math.Max(minimum, image.Keyframe.DesiredLuminance));
+                    double luminance = Math.Min(maximum, Math.Max(minimum, image.Keyframe.DesiredLuminance));
                     // The range is truncated to whole numbers before dividing, so 80.4 to 150.9
                     // scales as 70.
-                    ulong x4 = (ulong)maximum - (ulong)minimum;
+                    ulong range = (ulong)maximum - (ulong)minimum;
                     // change chart top and bottom to pixel locations
-                    int y2 = (int)((ulong)height - (x3 - minimum) * (ulong)height / x4);
-                    d[0].X = x2 - size;
-                    d[0].Y = y2;
-                    d[1].X = x2;
-                    d[1].Y = y2 + size;
-                    d[2].X = x2 + size;
-                    d[2].Y = y2;
-                    d[3].X = x2;
-                    d[3].Y = y2 - size;
-                    d[4].X = d[0].X;
-                    d[4].Y = d[0].Y;
+                    int y = (int)((ulong)height - (luminance - minimum) * (ulong)height / range);
+                    diamond[0].X = x - size;
+                    diamond[0].Y = y;
+                    diamond[1].X = x;
+                    diamond[1].Y = y + size;
+                    diamond[2].X = x + size;
+                    diamond[2].Y = y;
+                    diamond[3].X = x;
+                    diamond[3].Y = y - size;
+                    diamond[4].X = diamond[0].X;
+                    diamond[4].Y = diamond[0].Y;
 
                     if (image == currentKeyframe) {
-                        g.DrawPolygon(new Pen(Brushes.Red), d);
+                        g.DrawPolygon(new Pen(Brushes.Red), diamond);
                     } else {
-                        g.DrawPolygon(new Pen(Brushes.Black), d);
+                        g.DrawPolygon(new Pen(Brushes.Black), diamond);
                     }
                 }
                 i++;
@@ -4871,7 +4871,7 @@ namespace App.Dialogs {
             // the minimum is the bottom edge; with 0..255 and height 97, a value of 127.5 is drawn
             // at 48. It returns the mean absolute change between neighbouring frames, so 100, 104,
             // 101 gives 3.5.
-            double num = 0;
+            double meanChange = 0;
 
             try {
                 if (list != null) {
@@ -4910,9 +4910,9 @@ namespace App.Dialogs {
                                 if ((value > 0.1) && (previous > 0.1)) {
                                     changeCount++;
                                     if (value > previous) {
-                                        num += (value - previous);
+                                        meanChange += (value - previous);
                                     } else {
-                                        num += (previous - value);
+                                        meanChange += (previous - value);
                                     }
                                 }
                                 previous = value;
@@ -4924,7 +4924,7 @@ namespace App.Dialogs {
                         points[fieldCount].Y = points[fieldCount - 1].Y;
 
                         if (changeCount > 0) {
-                            num /= changeCount;
+                            meanChange /= changeCount;
                         }
                         g.DrawLines(p, points);
 
@@ -4937,7 +4937,7 @@ namespace App.Dialogs {
                 }
             } catch {
             }
-            return num;
+            return meanChange;
         }
 
         /// <summary>
@@ -4947,51 +4947,51 @@ namespace App.Dialogs {
         /// </summary>
         private void panelLuminance_Paint(object sender, PaintEventArgs e) {
             BufferedPanel p = (BufferedPanel)sender;
-            int x = p.Width;
-            int y = p.Height;
+            int width = p.Width;
+            int height = p.Height;
             Graphics g = e.Graphics;
 
-            g.FillRectangle(Brushes.Gray, 0, 0, x, y);
-            g.DrawRectangle(new Pen(Brushes.DarkBlue), 0, 0, x - 1, y - 1);
+            g.FillRectangle(Brushes.Gray, 0, 0, width, height);
+            g.DrawRectangle(new Pen(Brushes.DarkBlue), 0, 0, width - 1, height - 1);
 
-            double sh = 255;
-            double sh2 = 0;
+            double minimum = 255;
+            double maximum = 0;
 
             // Zoom fits the range to the lowest and highest positive value of every series
             // currently drawn.
             if (CurrentProject.Setup.ZoomLuminance) {
-                sh = 255;
-                sh2 = 0;
+                minimum = 255;
+                maximum = 0;
                 foreach (PreviewCache image in images) {
                     if (image.Keyframe.InputLuminance > 0) {
-                        sh = Math.Min(sh, image.Keyframe.InputLuminance);
-                        sh2 = Math.Max(sh2, image.Keyframe.InputLuminance);
+                        minimum = Math.Min(minimum, image.Keyframe.InputLuminance);
+                        maximum = Math.Max(maximum, image.Keyframe.InputLuminance);
                     }
                     if (((int)processState >= (int)ProcessState.ANALYZED) && image.Keyframe.DesiredLuminance > 0) {
-                        sh = Math.Min(sh, image.Keyframe.DesiredLuminance);
-                        sh2 = Math.Max(sh2, image.Keyframe.DesiredLuminance);
+                        minimum = Math.Min(minimum, image.Keyframe.DesiredLuminance);
+                        maximum = Math.Max(maximum, image.Keyframe.DesiredLuminance);
                     }
                     if ((processState == ProcessState.PREVIEWING) || (processState == ProcessState.PREVIEWED)) {
                         if (image.Keyframe.OutputLuminance > 0) {
-                            sh = Math.Min(sh, image.Keyframe.OutputLuminance);
-                            sh2 = Math.Max(sh2, image.Keyframe.OutputLuminance);
+                            minimum = Math.Min(minimum, image.Keyframe.OutputLuminance);
+                            maximum = Math.Max(maximum, image.Keyframe.OutputLuminance);
                         }
                     }
                 }
             }
             // If no positive value was found, the minimum stays above the maximum, and the full
             // 0..255 range is used instead.
-            if (sh2 < sh) {
-                sh2 = 255;
-                sh = 0;
+            if (maximum < minimum) {
+                maximum = 255;
+                minimum = 0;
             }
 
             // draw the input data first
-            double num = DrawLuminanceLine(images, true, false, g, new Pen(Brushes.Yellow), x, y, sh, sh2);
+            double meanChange = DrawLuminanceLine(images, true, false, g, new Pen(Brushes.Yellow), width, height, minimum, maximum);
             Font font;
             float fontSize = 8;
             font = new Font("Tahoma", fontSize);
-            string gs = String.Format("Input variance = {0:n2}", num);
+            string gs = String.Format("Input variance = {0:n2}", meanChange);
             g.DrawString(
                 gs, font,
                 new SolidBrush(Color.Yellow),
@@ -5000,9 +5000,9 @@ namespace App.Dialogs {
 
             // draw the desired on top of graph
             if ((int)processState >= (int)ProcessState.ANALYZED) {
-                num = DrawLuminanceLine(images, false, false, g, new Pen(Brushes.Green), x, y, sh, sh2);
-                DrawKeyframeMarkers(g, new Pen(Brushes.Black), x, y, sh, sh2);
-                gs = String.Format("Desired variance = {0:n2}", num);
+                meanChange = DrawLuminanceLine(images, false, false, g, new Pen(Brushes.Green), width, height, minimum, maximum);
+                DrawKeyframeMarkers(g, new Pen(Brushes.Black), width, height, minimum, maximum);
+                gs = String.Format("Desired variance = {0:n2}", meanChange);
                 g.DrawString(
                     gs, font,
                     new SolidBrush(Color.LightGreen),
@@ -5011,8 +5011,8 @@ namespace App.Dialogs {
 
             // draw the output on top of graph
             if (processState == ProcessState.PREVIEWING || processState == ProcessState.PREVIEWED) {
-                num = DrawLuminanceLine(images, false, true, g, new Pen(Brushes.Black), x, y, sh, sh2);
-                gs = String.Format("Output variance = {0:n2}", num);
+                meanChange = DrawLuminanceLine(images, false, true, g, new Pen(Brushes.Black), width, height, minimum, maximum);
+                gs = String.Format("Output variance = {0:n2}", meanChange);
                 g.DrawString(
                     gs, font,
                     new SolidBrush(Color.Black),
@@ -5076,13 +5076,13 @@ namespace App.Dialogs {
             // Edits a clone of the project setup, so Cancel changes nothing. On OK the setup is
             // copied back and the correction settings go to PreviewCache. No rescan follows, so
             // measurements from the old setup stay until the next scan.
-            ProjectUi.ProjectDialog optfrm = new ProjectUi.ProjectDialog();
+            ProjectUi.ProjectDialog dialog = new ProjectUi.ProjectDialog();
             ProjectUi.SetupPanel setup = new ProjectUi.SetupPanel();
-            optfrm.AddTab("Setup", setup.Panel);
+            dialog.AddTab("Setup", setup.Panel);
             setup.Setup = (Project.Setup)CurrentProject.Setup.Clone();
 
-            DialogResult dialogresult1 = optfrm.ShowDialog();
-            if (dialogresult1 == DialogResult.OK) {
+            DialogResult result = dialog.ShowDialog();
+            if (result == DialogResult.OK) {
                 CurrentProject.Setup = (Project.Setup)setup.Setup.Clone();
                 CurrentProject.changed = true;
 
@@ -5111,9 +5111,9 @@ namespace App.Dialogs {
             // Saves the options without prompting about the project. If a scan is running, the
             // exit waits for its cancellation through closeRequested. Otherwise the window state
             // is saved and the form closes; FormClosing then offers to save a changed project.
-            DialogResult dialogresult1 = SaveOptions(false);
+            DialogResult result = SaveOptions(false);
             // quit now
-            if (dialogresult1 != DialogResult.Cancel) {
+            if (result != DialogResult.Cancel) {
                 scanWorker.CancelAsync();
                 if (scanWorker.IsBusy) {
                     closeRequested = true; // close program upon cancellation of current activity
@@ -5134,10 +5134,10 @@ namespace App.Dialogs {
 
             // The About box lists the options and licence folders and the details of whichever
             // tickets are valid, followed by the video encoder's licence notice.
-            GBAboutBox.GBAboutDialog a = new GBAboutBox.GBAboutDialog();
+            GBAboutBox.GBAboutDialog about = new GBAboutBox.GBAboutDialog();
 
-            a.ShowRegistration = false;
-            a.ShowDetails = options.debugOpts.GetFlag("showAboutDetails");
+            about.ShowRegistration = false;
+            about.ShowDetails = options.debugOpts.GetFlag("showAboutDetails");
 
             StringBuilder sb = new StringBuilder();
 
@@ -5162,9 +5162,9 @@ namespace App.Dialogs {
             sb.AppendLine("FFmpeg.exe source code is available for download");
             sb.AppendLine("at http://www.vendor.example/Download/ffmpeg.aspx");
 
-            a.ExtraText = sb.ToString();
+            about.ExtraText = sb.ToString();
 
-            a.ShowDialog(this);
+            about.ShowDialog(this);
         }
 
 
@@ -5269,10 +5269,10 @@ namespace App.Dialogs {
         private void productLicenseToolStripMenuItem_Click(object sender, EventArgs e) {
             // Lets the user register the product ticket, then recomputes the licence state and
             // refreshes the controls.
-            TorveNex.RegisterDialog newdlg = new TorveNex.RegisterDialog();
-            newdlg.FeaturePassword = "";
-            newdlg.Ticket = this.productTicket;
-            newdlg.ShowDialog();
+            TorveNex.RegisterDialog dialog = new TorveNex.RegisterDialog();
+            dialog.FeaturePassword = "";
+            dialog.Ticket = this.productTicket;
+            dialog.ShowDialog();
 
             UpdateLicenseState(false);
             UpdateControls();
@@ -5281,10 +5281,10 @@ namespace App.Dialogs {
         // register the trial license
         private void trialLicenseToolStripMenuItem_Click(object sender, EventArgs e) {
             // Same as the product licence dialog, for the trial ticket.
-            TorveNex.RegisterDialog newdlg = new TorveNex.RegisterDialog();
-            newdlg.FeaturePassword = "";
-            newdlg.Ticket = this.trialTicket;
-            newdlg.ShowDialog();
+            TorveNex.RegisterDialog dialog = new TorveNex.RegisterDialog();
+            dialog.FeaturePassword = "";
+            dialog.Ticket = this.trialTicket;
+            dialog.ShowDialog();
 
             UpdateLicenseState(false);
             UpdateControls();
@@ -5327,8 +5327,8 @@ namespace App.Dialogs {
         /// </summary>
         private void comboBoxFileType_SelectedIndexChanged(object sender, EventArgs e) {
             if (!updatingControls) {
-                ComboBox bo = (ComboBox)sender;
-                CurrentProject.Setup.FileExtension = String.Copy((string)bo.SelectedItem);
+                ComboBox comboBox = (ComboBox)sender;
+                CurrentProject.Setup.FileExtension = String.Copy((string)comboBox.SelectedItem);
                 CurrentProject.changed = true;
                 CurrentProject.Setup.SubRectF = new RectangleF(0, 0, 0, 0);
                 CurrentProject.Setup.UseSubRect = false;
@@ -5700,17 +5700,17 @@ namespace App.Dialogs {
                 currentKeyframe = (PreviewCache)images[0];
                 selectedImage = currentKeyframe;
             } else if (currentKeyframe != null) {
-                int i16 = currentKeyframe.Keyframe.FrameIndex;
-                int j16 = 0;
+                int index = currentKeyframe.Keyframe.FrameIndex;
+                int steps = 0;
                 PreviewCache image;
                 do {
-                    i16++;
-                    j16++;
-                    if (i16 >= images.Count) {
-                        i16 = 0;
+                    index++;
+                    steps++;
+                    if (index >= images.Count) {
+                        index = 0;
                     }
-                    image = (PreviewCache)images[i16];
-                } while (j16 <= images.Count && !image.Keyframe.Active);
+                    image = (PreviewCache)images[index];
+                } while (steps <= images.Count && !image.Keyframe.Active);
 
                 if (image != null) {
                     currentKeyframe = image;
@@ -5727,17 +5727,17 @@ namespace App.Dialogs {
                 currentKeyframe = (PreviewCache)images[0];
                 selectedImage = currentKeyframe;
             } else if (currentKeyframe != null) {
-                int i16 = currentKeyframe.Keyframe.FrameIndex;
-                int j16 = 0;
+                int index = currentKeyframe.Keyframe.FrameIndex;
+                int steps = 0;
                 PreviewCache image;
                 do {
-                    i16--;
-                    j16++;
-                    if (i16 < 0) {
-                        i16 = images.Count - 1;
+                    index--;
+                    steps++;
+                    if (index < 0) {
+                        index = images.Count - 1;
                     }
-                    image = (PreviewCache)images[i16];
-                } while (j16 <= images.Count && !image.Keyframe.Active);
+                    image = (PreviewCache)images[index];
+                } while (steps <= images.Count && !image.Keyframe.Active);
 
                 if (image != null) {
                     currentKeyframe = image;
