@@ -4288,7 +4288,7 @@ namespace App.Dialogs {
                 points[256].X = x + (width - 1);
                 points[256].Y = y + height / 2 + height / 2 - 1;
                 for (int i = 0; i < 256; i++) {
-                    points[i].Y = y + height / 2 + (int)(height / 2 - (long)((ulong)((long)histogram.luminanceCount[i] * (height / 2)) / histogram.peakColorCount));
+                    points[i].Y = y + height / 2 + (int)(height / 2 - (long)(histogram.luminanceCount[i] * (ulong)(height / 2) / histogram.peakColorCount));
                 }
                 graphics.DrawPolygon(new Pen(Brushes.White), points);
                 graphics.FillPolygon(new SolidBrush(Color.FromArgb(64, 0, 0, 0)), points, System.Drawing.Drawing2D.FillMode.Winding);
@@ -4599,7 +4599,7 @@ namespace App.Dialogs {
                     if (CurrentProject.Setup.ShowInputHistogram) {
                         // draw input luminance
                         for (int i = 0; i < 256; i++) {
-                            points[i].Y = (int)(height - (long)((ulong)((long)histogram.luminanceCount[i] * height) / colorMax));
+                            points[i].Y = (int)(height - (long)(histogram.luminanceCount[i] * (ulong)height / colorMax));
                         }
                         g.DrawPolygon(new Pen(Brushes.Black), points);
                         g.FillPolygon(Brushes.LightGoldenrodYellow, points, System.Drawing.Drawing2D.FillMode.Winding);
@@ -4607,7 +4607,7 @@ namespace App.Dialogs {
                         // draw input red channel
                         if (CurrentProject.Setup.ShowRedHistogram) {
                             for (int i = 0; i < 256; i++) {
-                                points[i].Y = (int)(height - (long)((ulong)((long)histogram.redCount[i] * height) / colorMax));
+                                points[i].Y = (int)(height - (long)(histogram.redCount[i] * (ulong)height / colorMax));
                             }
                             g.DrawPolygon(new Pen(Brushes.DarkRed), points);
                         }
@@ -4615,7 +4615,7 @@ namespace App.Dialogs {
                         // draw input green channel
                         if (CurrentProject.Setup.ShowGreenHistogram) {
                             for (int i = 0; i < 256; i++) {
-                                points[i].Y = (int)(height - (long)((ulong)((long)histogram.greenCount[i] * height) / colorMax));
+                                points[i].Y = (int)(height - (long)(histogram.greenCount[i] * (ulong)height / colorMax));
                             }
                             g.DrawPolygon(new Pen(Brushes.Green), points);
                         }
@@ -4623,7 +4623,7 @@ namespace App.Dialogs {
                         // draw input blue channel
                         if (CurrentProject.Setup.ShowBlueHistogram) {
                             for (int i = 0; i < 256; i++) {
-                                points[i].Y = (int)(height - (long)((ulong)((long)histogram.blueCount[i] * height) / colorMax));
+                                points[i].Y = (int)(height - (long)(histogram.blueCount[i] * (ulong)height / colorMax));
                             }
                             g.DrawPolygon(new Pen(Brushes.Blue), points);
                         }
@@ -4647,7 +4647,7 @@ namespace App.Dialogs {
 
                                 // draw output luminance
                                 for (int i = 0; i < 256; i++) {
-                                    points[i].Y = (int)(height - (long)((ulong)((long)histogram.luminanceCount[i] * height) / colorMax));
+                                    points[i].Y = (int)(height - (long)(histogram.luminanceCount[i] * (ulong)height / colorMax));
                                 }
                                 g.DrawPolygon(new Pen(Brushes.Black), points);
                                 g.FillPolygon(new SolidBrush(Color.FromArgb(0, 0, 0, 0)), points, System.Drawing.Drawing2D.FillMode.Winding);
@@ -4655,7 +4655,7 @@ namespace App.Dialogs {
                                 // draw output red channel
                                 if (CurrentProject.Setup.ShowRedHistogram) {
                                     for (int i = 0; i < 256; i++) {
-                                        points[i].Y = (int)(height - (long)((ulong)((long)histogram.redCount[i] * height) / colorMax));
+                                        points[i].Y = (int)(height - (long)(histogram.redCount[i] * (ulong)height / colorMax));
                                     }
                                     g.DrawPolygon(new Pen(Brushes.Red), points);
                                 }
@@ -4663,7 +4663,7 @@ namespace App.Dialogs {
                                 // draw output green channel
                                 if (CurrentProject.Setup.ShowGreenHistogram) {
                                     for (int i = 0; i < 256; i++) {
-                                        points[i].Y = (int)(height - (long)((ulong)((long)histogram.greenCount[i] * height) / colorMax));
+                                        points[i].Y = (int)(height - (long)(histogram.greenCount[i] * (ulong)height / colorMax));
                                     }
                                     g.DrawPolygon(new Pen(Brushes.LightGreen), points);
                                 }
@@ -4671,7 +4671,7 @@ namespace App.Dialogs {
                                 // draw output blue channel
                                 if (CurrentProject.Setup.ShowBlueHistogram) {
                                     for (int i = 0; i < 256; i++) {
-                                        points[i].Y = (int)(height - (long)((ulong)((long)histogram.blueCount[i] * height) / colorMax));
+                                        points[i].Y = (int)(height - (long)(histogram.blueCount[i] * (ulong)height / colorMax));
                                     }
                                     g.DrawPolygon(new Pen(Brushes.LightBlue), points);
                                 }
@@ -4681,7 +4681,7 @@ namespace App.Dialogs {
                         // histogram correction curve
                         if (options.imageOpts.DisplayHistogramCorrectionCurve) {
                             for (int i = 0; i < 256; i++) {
-                                points[i].Y = (int)(height - (long)((ulong)((long)image.LevelMap[i] * height) / 255ul));
+                                points[i].Y = (int)(height - (long)(image.LevelMap[i] * (ulong)height / 255ul));
                             }
                             g.DrawPolygon(new Pen(Brushes.Black), points);
                         }
