@@ -208,6 +208,9 @@ namespace Tests
                 Assert.True(dialog.Options.ContinuousNumbering);
 
                 string next = TimelapseLog(2);
+                // typing the path passes each folder on the way to the log loader: none is marked read-only
+                ((TextBox)Ui.Get(dialog, "textBoxImageLogFile")).Text = Path.GetDirectoryName(next);
+                Assert.Equal(FileAttributes.Directory, File.GetAttributes(Path.GetDirectoryName(next)) & (FileAttributes.Directory | FileAttributes.ReadOnly));
                 ((TextBox)Ui.Get(dialog, "textBoxImageLogFile")).Text = next;
                 ((Button)Ui.Get(dialog, "buttonMakeXMPFiles")).PerformClick();
                 Assert.Equal(new[] { "Day_0004.XMP", "Day_0005.XMP" },

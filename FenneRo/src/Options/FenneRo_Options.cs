@@ -587,10 +587,11 @@ namespace Options
             {
                 // let's see if we have read only or can change the attributes
                 bool readOnlyFlag = (System.IO.File.GetAttributes(filePath) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly ? true : false;
-                if (!readOnlyFlag)
+                if (!readOnlyFlag && File.Exists(filePath))
                 {
                     // Adds ReadOnly to the attributes the file already has; nothing here clears
-                    // the flag again afterwards.
+                    // the flag again afterwards. A folder, as the path box passes while a path is
+                    // typed, is left as it is.
                     System.IO.File.SetAttributes(filePath, System.IO.File.GetAttributes(filePath) | System.IO.FileAttributes.ReadOnly);
                 }
                 
